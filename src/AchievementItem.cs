@@ -115,6 +115,8 @@ public class AchievementItem : MonoBehaviour
                 break;
 
             default:
+                if (obj.isNewChallenge())
+                    Util.ShowPopUp("Challenge");
                 if (obj.status == AchievementStatus.UNLOCK)
                 {
                     if (!obj.isNewChallenge())

@@ -201,7 +201,7 @@ public class AdIronSource : AdNetwork
 
 	/// <summary>
 	/// Both the rewarded and the closed callbacks forward to AdsManager, which grants the reward on
-	/// each of them.
+	/// the first of them.
 	/// </summary>
 	void RewardedVideoAdRewardedEvent(IronSourcePlacement ssp)
 	{

@@ -42,7 +42,12 @@ public class AdsManager : MonoBehaviour
 
 	public void Init()
     {
-		_ = Configuration.instance.isNoAds;
+		if (isInited) return;
+		isInited = true;
+		adn.init();
+		SetNextAdsTime(0);
+		StartCoroutine(LoadAdData(0, true));
+		if (!Configuration.instance.isNoAds) StartCoroutine(PrepareShowBanner());
 	}
 
 	public void ChangeAdn()
@@ -56,7 +61,7 @@ public class AdsManager : MonoBehaviour
 		adn.loadBanner();
 	}
 
-	public void ShowRewardAds(VIDEOREWARD type, string itemName, Transform src = null, bool wait = true)
+	public void ShowRewardAds(VIDEOREWARD type, string itemName = null, Transform src = null, bool wait = true)
 	{
 		// Reset for each request, together with the reward type and source that the completion
 		// callbacks read later.
@@ -284,8 +289,8 @@ public class AdsManager : MonoBehaviour
 
 	public bool IsBannerAvaliable()
     {
-		// Always false, so ShowBanner and HideBanner never reach the network.
-		return false;
+		return !Configuration.instance.isNoAds && adn != null
+			&& adn.bannerStatus != AdNetwork.BANNER_STATUS.LOADING && adn.bannerStatus != AdNetwork.BANNER_STATUS.FAILED;
     }
 
 	#endregion
@@ -365,8 +370,8 @@ public class AdsManager : MonoBehaviour
     {
 		ToggleGameActivities(false);
 
-		// Completion runs here as well as in the rewarded callback, so one video can grant its
-		// reward twice; rewardCompleteStep is never checked.
+		// Completion runs here as well as in the rewarded callback; rewardCompleteStep lets only
+		// the first of them grant the reward.
 		adn.cacheAdVideo();
 
 		CheckCompleteAdRewarded();
@@ -374,6 +379,8 @@ public class AdsManager : MonoBehaviour
 
     public void CheckCompleteAdRewarded()
     {
+		if (rewardCompleteStep > 0) return;
+		rewardCompleteStep = 1;
 
 		switch (rewardType)
 		{

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Popup for the ad-removal purchase; the button here only plays the click sound.
+/// Popup for the ad-removal purchase: the button buys product 1, as the shop does.
 /// </summary>
 public class AdsPurchase : PopupUI {
 	private void Awake() {
@@ -11,6 +11,7 @@ public class AdsPurchase : PopupUI {
 
 	public void PurchaseButton() {
 		SoundManager.instance.PlayGameButton();
+		InAppPurchaser.instance.BuyProduct(1);
 	}
 
 	public static AdsPurchase instance;

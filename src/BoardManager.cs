@@ -389,7 +389,7 @@ public class BoardManager : PopupUI {
 		this.isLoadingFriend = false;
 		this.friendList = CoreUser.instance.GetFriendList(this.boardID);
 		this.globalList = null;
-		this.myScore = CoreData.GetBestScore(this.boardID);
+		this.myScore = CoreData.GetBestScore(Util.BoardToSongId(this.boardID));
 		if (base.gameObject != null && base.gameObject.activeSelf) {
 			this.ShowFriendsBoard();
 		}

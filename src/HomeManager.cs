@@ -228,6 +228,7 @@ public class HomeManager : MonoBehaviour {
     }
 
     public void ShowLeaderBoard() {
+        TopBar.instance.ShowLeaderBoard();
     }
 
     public void Play() {

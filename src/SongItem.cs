@@ -301,6 +301,7 @@ public class SongItem : MonoBehaviour
 
     public void ShowBoard() 
 	{
+        LeaderBoardUI.instance.ShowBoard(Util.SongToBoardId(songID), CoreData.GetBestScore(songID));
     }
 
     public void ShowDetails_Click()

@@ -434,9 +434,9 @@ public class SongList : MonoBehaviour
         si.GetComponent<SongItem>().SetSong(SONGTYPE.OPEN, RemoteFilesData.instance.songList[id]);
         si.SetActive(true);
         si.transform.SetParent(openedItem.transform.parent, false);
-        // The new opened row takes the source row's place, but items still refers to the destroyed
-        // one until the next rebuild.
+        // The new opened row takes the source row's place in the list and on screen.
         si.transform.localPosition = source.localPosition;
+        items[id] = si;
         Destroy(source.gameObject);
     }
 

@@ -202,6 +202,7 @@ public class TopBar : MonoBehaviour
     {
         SoundManager.instance.PlayGameButton();
         AnalyticHelper.ButtonClick(FIRE_EVENT.Button_FreeVideo);
+        if (HomeManager.instance != null) Configuration.instance.showFreeGifts = Configuration.FreeGifts.SHOW;
         FreeVideo.ShowPopUp();
     }
 }
