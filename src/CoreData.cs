@@ -85,10 +85,11 @@ public class CoreData : MonoBehaviour {
         }
     }
 
-    /// <summary>A song not open yet, for a prize; any song when all are open.</summary>
+    /// <summary>A song not open yet (hidden and paid ones aside), for a prize; any song when none is left.</summary>
     public Item GetRandomSong() {
+        SONGTYPE[] prizes = { SONGTYPE.LOCK, SONGTYPE.VIDEO, SONGTYPE.PUSH, SONGTYPE.NORMAL };
         List<Item> songs = RemoteFilesData.instance.songList.Values.ToList();
-        List<Item> locked = songs.Where(song => GetSongType(song.path, song.type) != SONGTYPE.OPEN).ToList();
+        List<Item> locked = songs.Where(song => prizes.Contains(GetSongType(song.path, song.type))).ToList();
         if (locked.Count > 0) {
             songs = locked;
         }

@@ -89,7 +89,7 @@ public class GameController : MonoBehaviour {
         UIController.ui.continueui.SetActive(true);
     }
 
-    /// <summary>The run goes on from the missed note, which counts as passed; "revive" is counted.</summary>
+    /// <summary>The run goes on from the missed note, which is skipped; "revive" is counted.</summary>
     public void GameContinue(SONG_PLAY_COST cost) {
         SuperpoweredSDK.instance.SetPosition(notes[nextNote] * 1000.0);
         nextNote++;

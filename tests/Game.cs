@@ -49,6 +49,19 @@ public class Game
         return output.ToString().Substring(from);
     }
 
+    /// <summary>Clicks a method of an object, as the player's `click #id METHOD [ARG]`.</summary>
+    public string Click(GameObject target, string method, object arg = null) =>
+        Do("click #" + target.GetInstanceID() + " " + method + (arg == null ? "" : " " + arg));
+
+    /// <summary>Starts again on the same data folder and backend, as a new run of the program.</summary>
+    public Game Restart()
+    {
+        Reset();
+        return Start();
+    }
+
+    public static GameObject Row(string song) => SongList.instance.items[song];
+
     public string Output => output.ToString();
     public string Pref(string key) => PlayerPrefs.GetString(key, null);
     public int IntPref(string key) => PlayerPrefs.GetInt(key, 0);

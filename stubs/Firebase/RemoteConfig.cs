@@ -1,8 +1,10 @@
 // Stand-in for Firebase Remote Config: the fetched values come from backend/remoteconfig.json (an
-// object of key: value); without that file the fetch fails and the caller's defaults apply.
+// object of key: value); without that file the fetch fails and the caller's defaults apply. As
+// Firebase does, the activated values are kept on the device and are there at the next start.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -30,7 +32,10 @@ namespace Firebase.RemoteConfig
 
     public static class FirebaseRemoteConfig
     {
-        static Dictionary<string, string> fetched, active = new Dictionary<string, string>();
+        static Dictionary<string, string> fetched, active;
+        static string Kept => Path.Combine(UnityEngine.Application.persistentDataPath, "remoteconfig-active.json");
+        static Dictionary<string, string> Active => active ??= File.Exists(Kept)
+            ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(Kept)) : new Dictionary<string, string>();
 
         public static Task FetchAsync(TimeSpan cacheExpiration)
         {
@@ -45,10 +50,12 @@ namespace Firebase.RemoteConfig
         {
             if (fetched == null) return false;
             active = fetched;
+            Directory.CreateDirectory(UnityEngine.Application.persistentDataPath);
+            File.WriteAllText(Kept, JsonSerializer.Serialize(active));
             return true;
         }
 
-        public static ConfigValue GetValue(string key) => active.TryGetValue(key, out var v)
+        public static ConfigValue GetValue(string key) => Active.TryGetValue(key, out var v)
             ? new ConfigValue { StringValue = v, Source = ValueSource.RemoteValue }
             : new ConfigValue { StringValue = "", Source = ValueSource.StaticValue };
     }
