@@ -96,11 +96,12 @@ public class Player
         foreach (var c in go.GetComponents<Component>())
         {
             if (c.GetType().GetField(method)?.GetValue(c) is UnityEvent e) { output.WriteLine("click: " + go.name + "." + method); e.Invoke(); return; }
+            int given = arg == null ? 0 : 1;
             var m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
+                .FirstOrDefault(x => x.Name == method && x.GetParameters().Count(p => !p.IsOptional) <= given && x.GetParameters().Length >= given);
             if (m == null) continue;
-            object[] args = arg == null ? new object[0]
-                : new[] { m.GetParameters()[0].ParameterType == typeof(int) ? (object)int.Parse(arg) : arg };
+            var args = m.GetParameters().Select(p => p.DefaultValue).ToArray();
+            if (arg != null) args[0] = m.GetParameters()[0].ParameterType == typeof(int) ? int.Parse(arg) : arg;
             output.WriteLine("click: " + go.name + "." + method + (arg == null ? "" : " " + arg));
             try { m.Invoke(c, args); }
             catch (TargetInvocationException ex) { Engine.LogException(ex.InnerException); }
