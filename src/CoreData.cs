@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -23,9 +24,13 @@ public class CoreData : MonoBehaviour {
         }
     }
 
-    private void Start() {
+    /// <summary>Once the song list is there, each achievement's status and progress are worked out again.</summary>
+    IEnumerator Start() {
+        while (!RemoteFilesData.instance.IsReady()) {
+            yield return null;
+        }
         foreach (AchievementObj obj in achievementList) {
-            obj.UpdateStatus();
+            obj.UpdateStatus(true);
         }
     }
 

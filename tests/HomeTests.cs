@@ -10,7 +10,7 @@ public class HomeTests
     [Fact]
     public void HomeShowsTheSongTabsBadgeAndTheDailyGift()
     {
-        var game = new Game(new Dictionary<string, string> { ["DailyGiftDate"] = "", ["achie_SCORE_100"] = "2" }).Start();
+        var game = new Game(new Dictionary<string, string> { ["DailyGiftDate"] = "", ["bestscoresong1.mp3"] = "100" }).Start();
         Assert.Equal("Tutorial Beat", Game.Text("Home/SongName"));
         Assert.Equal("1", Game.Text("Home/Bottom/Badge/Text"));
         Assert.Equal("Day 1", Game.Text("DailyGift(Clone)/Window/Day"));
