@@ -370,7 +370,7 @@ static class Scenes
         Prefab("Prefabs/Shop", () =>
         {
             var p = Popup<Shop>("Shop", out w);
-            p.title = Label(w, "Title", "", "SHOP");
+            p.title = Label(w, "Title", "Shop");
             string[] amounts = { "", "", "+120", "+300", "+500", "+1000" };
             for (int i = 0; i <= 5; i++)
             {
