@@ -61,6 +61,14 @@ static class Scenes
 
     static void Prefab(string name, Func<GameObject> build) => Resources.Register(name, Engine.BuildAsset(build));
 
+    static void Pop<T>(string name, Action<T, Transform> fill, bool withWindow = true) where T : PopupUI =>
+        Prefab("Prefabs/" + name, () =>
+        {
+            var p = Popup<T>(name, out var window, withWindow);
+            fill(p, window);
+            return p.gameObject;
+        });
+
     /// <summary>A scroll view: ScrollView/Viewport/Content; returns Content.</summary>
     static RectTransform Scroll(Transform parent) =>
         (RectTransform)Go(Go(Go(parent, "ScrollView").transform, "Viewport").transform, "Content").transform;
@@ -154,6 +162,16 @@ static class Scenes
         return row;
     }
 
+    static TopBar TopBarObject(Transform parent)
+    {
+        var top = Go(parent, "TopBar").AddComponent<TopBar>();
+        top.diamondContainer = Go(top.transform, "Diamonds");
+        top.diamiondText = Label(top.diamondContainer.transform, "Text", "0");
+        top.diamondPlusText = Label(top.diamondContainer.transform, "Plus", "", null, false);
+        top.diamondPlusAnim = top.diamondPlusText.gameObject.AddComponent<Animation>();
+        return top;
+    }
+
     static void Home()
     {
         var home = Go(null, "Home");
@@ -173,17 +191,10 @@ static class Scenes
         Add<GroundMusic>(gm, g => { g.source = gm.AddComponent<AudioSource>(); g.homeMusic = AudioClip.Create("home"); });
         h.groundMusic = gm.GetComponent<GroundMusic>();
 
-        var top = Go(t, "TopBar");
-        Add<TopBar>(top, b =>
-        {
-            b.diamondContainer = Go(top.transform, "Diamonds");
-            b.diamiondText = Label(b.diamondContainer.transform, "Text", "0");
-            b.diamondPlusText = Label(b.diamondContainer.transform, "Plus", "", null, false);
-            b.diamondPlusAnim = b.diamondPlusText.gameObject.AddComponent<Animation>();
-            Btn(top.transform, "Shop");
-            Btn(top.transform, "FreeGift");
-            Btn(top.transform, "LeaderBoard");
-        });
+        var top = TopBarObject(t);
+        Btn(top.transform, "Shop");
+        Btn(top.transform, "FreeGift");
+        Btn(top.transform, "LeaderBoard");
         var video = Go(t, "VideoDiamond");
         h.videoDiamondButton = video;
         Add<VideoDiamondBtn>(video, v => v.bonusText = Label(Btn(video.transform, "BtnVideo").transform, "Text"));
@@ -298,19 +309,12 @@ static class Scenes
         ui.gameui = Label(t, "TapToPlay", "", "TAP_TO_PLAY").gameObject;
         ui.songName = Label(t, "SongName");
         ui.songDetailButton = Btn(t, "SongDetails", "DETAILS");
-        var top = Go(t, "TopBar");
-        Add<TopBar>(top, b =>
-        {
-            b.diamondContainer = Go(top.transform, "Diamonds");
-            b.diamiondText = Label(b.diamondContainer.transform, "Text", "0");
-            b.diamondPlusText = Label(b.diamondContainer.transform, "Plus", "", null, false);
-            b.diamondPlusAnim = b.diamondPlusText.gameObject.AddComponent<Animation>();
-            var score = Go(top.transform, "Score");
-            b.scoreTextWhite = Label(score.transform, "White", "0");
-            b.scoreTextBlack = Label(score.transform, "Black", "0");
-            b.scorePlusAnim = score.AddComponent<Animation>();
-            b.highScoreAnim = score.AddComponent<Animation>();
-        });
+        var top = TopBarObject(t);
+        var score = Go(top.transform, "Score");
+        top.scoreTextWhite = Label(score.transform, "White", "0");
+        top.scoreTextBlack = Label(score.transform, "Black", "0");
+        top.scorePlusAnim = score.AddComponent<Animation>();
+        top.highScoreAnim = score.AddComponent<Animation>();
 
         var pause = Go(t, "Pause", false);
         Add<PauseUI>(pause, p =>
@@ -352,24 +356,18 @@ static class Scenes
 
     static void Prefabs()
     {
-        Transform w;
-        Prefab("Prefabs/MessagePopup", () =>
+        Pop<MessagePopup>("MessagePopup", (p, w) =>
         {
-            var p = Popup<MessagePopup>("MessagePopup", out w);
             p.message = Label(w, "Message");
             Btn(w, "Close", "OK");
-            return p.gameObject;
         });
-        Prefab("Prefabs/NeedDiamonds", () =>
+        Pop<NeedDiamonds>("NeedDiamonds", (p, w) =>
         {
-            var p = Popup<NeedDiamonds>("NeedDiamonds", out w);
             p.title = Label(w, "Title");
             Btn(w, "Video", "WATCH_A_VIDEO");
-            return p.gameObject;
         });
-        Prefab("Prefabs/Shop", () =>
+        Pop<Shop>("Shop", (p, w) =>
         {
-            var p = Popup<Shop>("Shop", out w);
             p.title = Label(w, "Title", "Shop");
             string[] amounts = { "", "", "+120", "+300", "+500", "+1000" };
             for (int i = 0; i <= 5; i++)
@@ -380,11 +378,9 @@ static class Scenes
                 var amount = Label(package.transform, "Text", amounts[i]);
                 if (i == 0) package.AddComponent<VideoDiamondBtn>().bonusText = amount;
             }
-            return p.gameObject;
         });
-        Prefab("Prefabs/FreeVideo", () =>
+        Pop<FreeVideo>("FreeVideo", (p, w) =>
         {
-            var p = Popup<FreeVideo>("FreeVideo", out w, false);
             p.ballSprite = Sprite.Named("gift_ball");
             p.diamondSprite = Sprite.Named("gift_diamond");
             p.musicSprite = Sprite.Named("gift_music");
@@ -409,111 +405,85 @@ static class Scenes
             p.buttonVideoDiamond.AddComponent<VideoDiamondBtn>().bonusText = Label(p.buttonVideoDiamond.transform, "Bonus");
             p.button = Row("Item", FREEVIDEO_TYPE.SONG, false).gameObject;
             Btn(w, "Close", "CLOSE");
-            return p.gameObject;
-        });
-        Prefab("Prefabs/DailyGift", () =>
+        }, false);
+        Pop<DailyGift>("DailyGift", (p, w) =>
         {
-            var p = Popup<DailyGift>("DailyGift", out w);
             Label(w, "Title", "", "DAILY_GIFT");
             p.dayText = Label(w, "Day");
             p.diamondText = Label(w, "Diamonds");
             p.claimButton = Btn(w, "Claim", "CLAIM");
-            return p.gameObject;
         });
-        Prefab("Prefabs/Tips", () =>
+        Pop<Tips>("Tips", (p, w) =>
         {
-            var p = Popup<Tips>("Tips", out w);
             p.title1 = Label(w, "Title1", "", "TIPS").gameObject;
             p.title2 = Label(w, "Title2", "", "DOWNLOADING").gameObject;
             Label(w, "Text", "", "TIPS_TEXT");
             p.closeBtn = Btn(w, "Close", "CLOSE");
-            return p.gameObject;
         });
-        Prefab("Prefabs/AchievementPopUp", () =>
+        Pop<AchievementPopUp>("AchievementPopUp", (p, w) =>
         {
-            var p = Popup<AchievementPopUp>("AchievementPopUp", out w);
             p.achievementName = Label(w, "Name");
             p.diamondText = Label(w, "Diamonds");
             Btn(w, "Claim", "CLAIM");
-            return p.gameObject;
         });
-        Prefab("Prefabs/RateUs", () =>
+        Pop<RateUs>("RateUs", (p, w) =>
         {
-            var p = Popup<RateUs>("RateUs", out w);
             Label(w, "Text", "", "RATE_US_TEXT");
             Btn(w, "Rate", "RATE");
             Btn(w, "Later", "LATER");
             Btn(w, "DontAsk", "DONT_ASK");
-            return p.gameObject;
         });
-        Prefab("Prefabs/Credit", () =>
+        Pop<Credit>("Credit", (p, w) =>
         {
-            var p = Popup<Credit>("Credit", out w);
             Label(w, "Text", "", "CREDIT_TEXT");
             p.versionText = Label(w, "Version");
-            return p.gameObject;
         });
-        Prefab("Prefabs/DevInfo", () =>
+        Pop<DevInfo>("DevInfo", (p, w) =>
         {
-            var p = Popup<DevInfo>("DevInfo", out w);
             p.info = Label(w, "Info");
             Btn(w, "Close", "CLOSE");
-            return p.gameObject;
         });
-        Prefab("Prefabs/LanguageSelection", () =>
+        Pop<LanguageSelection>("LanguageSelection", (p, w) =>
         {
-            var p = Popup<LanguageSelection>("LanguageSelection", out w);
             p.langContainer = Go(w, "Languages");
             foreach (var language in new[] { "English", "Vietnamese" })
                 Label(Btn(p.langContainer.transform, language).transform, "LangText", "", language.ToUpper());
             p.langActive = Img(p.langContainer.transform, "Active", "selected").gameObject;
-            return p.gameObject;
         });
-        Prefab("Prefabs/AdsPurchase", () =>
+        Pop<AdsPurchase>("AdsPurchase", (p, w) =>
         {
-            var p = Popup<AdsPurchase>("AdsPurchase", out w);
             Label(w, "Text", "", "REMOVE_ADS");
             Btn(w, "Buy", "BUY");
-            return p.gameObject;
         });
-        Prefab("Prefabs/SongDetails", () =>
+        Pop<SongDetails>("SongDetails", (p, w) =>
         {
-            var p = Popup<SongDetails>("SongDetails", out w);
             p.songLocalContainer = Go(w, "Local");
             p.songRemoteContainer = Go(w, "Remote");
             p.title = new[] { Label(p.songLocalContainer.transform, "Title"), Label(p.songRemoteContainer.transform, "Title") };
             Btn(p.songLocalContainer.transform, "Remove", "REMOVE");
             p.info = Label(p.songRemoteContainer.transform, "Info");
             p.youtubeButton = Btn(p.songRemoteContainer.transform, "YouTube", "YOUTUBE");
-            return p.gameObject;
         });
-        Prefab("Prefabs/FileSelector", () =>
+        Pop<FileSelector>("FileSelector", (p, w) =>
         {
-            var p = Popup<FileSelector>("FileSelector", out w);
             p.folderText = Label(w, "Folder");
             Btn(w, "Up", "UP");
             p.container = Scroll(w);
             p.item = Btn(p.container, "Entry", null, false);
             Label(p.item.transform, "Text");
-            return p.gameObject;
         });
-        Prefab("Prefabs/PermissionNeeded", () =>
+        Pop<PermissionNeeded>("PermissionNeeded", (p, w) =>
         {
-            var p = Popup<PermissionNeeded>("PermissionNeeded", out w);
             Label(w, "Text", "", "PERMISSION_NEEDED");
             Btn(w, "Confirm", "OK");
-            return p.gameObject;
         });
-        Prefab("Prefabs/UnlockPushSong", () =>
+        Pop<UnlockPushSong>("UnlockPushSong", (p, w) =>
         {
-            var p = Popup<UnlockPushSong>("UnlockPushSong", out w);
             p.title = Label(w, "Title");
             Btn(w, "Unlock", "WATCH_A_VIDEO");
-            return p.gameObject;
         });
-        Prefab("Prefabs/LeaderBoard", () =>
+        Pop<BoardManager>("LeaderBoard", (p, w) =>
         {
-            var p = Popup<BoardManager>("LeaderBoard", out w, false);
             p.bgMe = Sprite.Named("bg_me");
             p.bgDefault = Sprite.Named("bg_row");
             p.avatarDefault = Sprite.Named("avatar");
@@ -549,18 +519,14 @@ static class Scenes
             p.loading = Img(w, "Loading", "loading").gameObject;
             p.facebookLogin = Btn(w, "FacebookLogin", "LOGIN_FACEBOOK");
             Btn(w, "Close", "CLOSE");
-            return p.gameObject;
-        });
-        Prefab("Prefabs/X2Diamond", () =>
+        }, false);
+        Pop<X2Diamond>("X2Diamond", (p, w) =>
         {
-            var p = Popup<X2Diamond>("X2Diamond", out w);
             p.diamondText = Label(w, "Diamonds");
             Btn(w, "Video", "WATCH_A_VIDEO");
-            return p.gameObject;
         });
-        Prefab("Prefabs/LuckySpin", () =>
+        Pop<LuckySpin>("LuckySpin", (p, w) =>
         {
-            var p = Popup<LuckySpin>("LuckySpin", out w);
             var wheel = Go(w, "Wheel").transform;
             string[] tiers = { "1", "2", "3", "4", "3", "4" };
             p.items = tiers.Select((tier, i) =>
@@ -581,14 +547,11 @@ static class Scenes
             p.spinText = Label(Btn(Go(w, "Spin").transform, "Btn").transform, "Text");
             p.closeBtn = Btn(w, "Close", "CLOSE", false);
             p.effect = Go(w, "Effect").AddComponent<ParticleSystem>();
-            return p.gameObject;
         });
-        Prefab("Prefabs/Challenge", () =>
+        Pop<Challenge>("Challenge", (p, w) =>
         {
-            var p = Popup<Challenge>("Challenge", out w);
             Label(w, "Title", "", "NEW_CHALLENGE");
             p.desc = Label(w, "Desc");
-            return p.gameObject;
         });
         for (int style = 0; style <= 1; style++)
             Prefab("ContinueUI/ContinueUI" + style, () =>
