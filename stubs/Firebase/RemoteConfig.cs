@@ -3,7 +3,6 @@
 // Firebase does, the activated values are kept on the device and are there at the next start.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -19,15 +18,12 @@ namespace Firebase
 
 namespace Firebase.RemoteConfig
 {
-    public enum ValueSource { StaticValue, DefaultValue, RemoteValue }
+    public enum ValueSource { StaticValue, RemoteValue }
 
     public struct ConfigValue
     {
         public string StringValue { get; internal set; }
         public ValueSource Source { get; internal set; }
-        public long LongValue => (long)DoubleValue;
-        public double DoubleValue => double.TryParse(StringValue, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0;
-        public bool BooleanValue => StringValue == "true" || StringValue == "1";
     }
 
     public static class FirebaseRemoteConfig

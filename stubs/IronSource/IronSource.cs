@@ -11,10 +11,7 @@ public class IronSourceError
     public string getDescription() => description;
 }
 
-public class IronSourcePlacement
-{
-    public string placementName;
-}
+public class IronSourcePlacement { }
 
 public class IronSourceSegment
 {
@@ -49,9 +46,9 @@ public static class IronSourceEvents
     public static event Action onBannerAdLoadedEvent, onBannerAdClickedEvent, onBannerAdScreenPresentedEvent, onBannerAdScreenDismissedEvent, onBannerAdLeftApplicationEvent;
     public static event Action<string> onSegmentReceivedEvent;
 
-    internal static void RewardedShown(string placement)
+    internal static void RewardedShown()
     {
-        onRewardedVideoAdRewardedEvent?.Invoke(new IronSourcePlacement { placementName = placement });
+        onRewardedVideoAdRewardedEvent?.Invoke(new IronSourcePlacement());
         onRewardedVideoAdClosedEvent?.Invoke();
     }
     internal static void InterstitialShown() => onInterstitialAdClosedEvent?.Invoke();
@@ -68,7 +65,7 @@ public class IronSource
     public void validateIntegration() { }
     public void init(string appKey, params string[] adUnits) => Say("init " + string.Join(",", adUnits));
     public bool isRewardedVideoAvailable() => true;
-    public void showRewardedVideo(string placement) { Say("rewarded video " + placement); IronSourceEvents.RewardedShown(placement); }
+    public void showRewardedVideo(string placement) { Say("rewarded video " + placement); IronSourceEvents.RewardedShown(); }
     public bool isInterstitialReady() => true;
     public void loadInterstitial() => IronSourceEvents.InterstitialLoaded();
     public void showInterstitial() { Say("interstitial"); IronSourceEvents.InterstitialShown(); }

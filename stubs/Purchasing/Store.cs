@@ -11,7 +11,6 @@ namespace UnityEngine.Purchasing
     public class ProductMetadata
     {
         public decimal localizedPrice { get; internal set; }
-        public string isoCurrencyCode => "VND";
     }
 
     public class ProductDefinition

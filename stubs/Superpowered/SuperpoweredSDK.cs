@@ -27,7 +27,6 @@ public class SuperpoweredSDK
     public void SetVolume(float volume) { }
     public void SetPosition(double ms) { position = ms; since = Now; }
     public double GetPosition() => playing ? position + Now - since : position;
-    public bool IsPlaying() => playing;
     public void SmoothPlay(float fadeSeconds)
     {
         if (playing) return;

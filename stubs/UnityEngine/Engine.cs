@@ -91,7 +91,6 @@ namespace UnityEngine
         [SerializeField] bool m_Enabled = true;
         [NonSerialized] internal bool awoken, live, started;
         public bool enabled { get => m_Enabled; set { if (m_Enabled == value) return; m_Enabled = value; if (gameObject != null) Engine.Refresh(gameObject); } }
-        public bool isActiveAndEnabled => live;
     }
 
     public class MonoBehaviour : Behaviour
@@ -110,7 +109,6 @@ namespace UnityEngine
             return c;
         }
         public void StopAllCoroutines() { foreach (var c in Engine.coroutines) if (c.owner == (object)this) c.done = true; }
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class Transform : Component, IEnumerable
@@ -160,7 +158,7 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public enum Axis { Horizontal, Vertical }
-        public Vector2 offsetMin, offsetMax, sizeDelta;
+        public Vector2 offsetMin, sizeDelta;
         public Vector2 anchoredPosition
         {
             get => new Vector2(localPosition.x, localPosition.y);
@@ -186,7 +184,6 @@ namespace UnityEngine
         internal bool done;
     }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -205,7 +202,6 @@ namespace UnityEngine
         internal string scene;
         public bool allowSceneActivation = true;
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0.9f;
     }
 
     /// <summary>The engine's own state and the frame loop the player drives.</summary>
@@ -462,7 +458,7 @@ namespace UnityEngine
             var st = (RectTransform)src.transform;
             var dt = (RectTransform)dst.transform;
             dt.localPosition = st.localPosition; dt.localScale = st.localScale;
-            dt.offsetMin = st.offsetMin; dt.offsetMax = st.offsetMax; dt.sizeDelta = st.sizeDelta;
+            dt.offsetMin = st.offsetMin; dt.sizeDelta = st.sizeDelta;
             foreach (var c in src.comps.Skip(1))
             {
                 var n = (Component)Activator.CreateInstance(c.GetType(), true);

@@ -15,7 +15,6 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 one => new Vector2(1, 1);
         public static Vector2 up => new Vector2(0, 1);
         public static Vector2 down => new Vector2(0, -1);
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
@@ -50,7 +49,6 @@ namespace UnityEngine
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white => new Color(1, 1, 1);
-        public static Color black => new Color(0, 0, 0);
         public static Color clear => new Color(0, 0, 0, 0);
         public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
         public static bool operator !=(Color x, Color y) => !(x == y);
@@ -70,14 +68,11 @@ namespace UnityEngine
         public static bool Approximately(float a, float b) => Math.Abs(a - b) < 1e-5f;
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
-        public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
         public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
         public static float Abs(float f) => Math.Abs(f);
         public static int Abs(int i) => Math.Abs(i);
         public static float Clamp01(float f) => Math.Clamp(f, 0f, 1f);
         public static int Clamp(int v, int min, int max) => Math.Clamp(v, min, max);
-        public static float Min(float a, float b) => Math.Min(a, b);
-        public static float MoveTowards(float from, float to, float step) => Math.Abs(to - from) <= step ? to : from + Math.Sign(to - from) * step;
     }
 
     public static class Random
@@ -130,14 +125,13 @@ namespace UnityEngine
     public static class Input
     {
         static bool held;
-        static int downFrame = -1, upFrame = -1;
+        static int downFrame = -1;
         public static Vector3 mousePosition;
         public static bool GetMouseButtonDown(int button) => button == 0 && Time.frameCount == downFrame;
-        public static bool GetMouseButtonUp(int button) => button == 0 && Time.frameCount == upFrame;
         public static bool GetMouseButton(int button) => button == 0 && held;
         /// <summary>The player's touch: the button goes down in the next frame.</summary>
         public static void Touch(float x, float y) { mousePosition = new Vector3(x, y); held = true; downFrame = Time.frameCount + 1; }
-        public static void Release() { held = false; upFrame = Time.frameCount + 1; }
+        public static void Release() => held = false;
     }
 
     public static class Debug
@@ -180,12 +174,9 @@ namespace UnityEngine
             System.IO.File.WriteAllLines(File, All.Select(p => p.Key + "\t" + p.Value));
         }
         public static int GetInt(string key, int defaultValue = 0) => All.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => All.TryGetValue(key, out var v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out var f) ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => All.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) { All[key] = value.ToString(); Write(); }
-        public static void SetFloat(string key, float value) { All[key] = value.ToString(CultureInfo.InvariantCulture); Write(); }
         public static void SetString(string key, string value) { All[key] = value.Replace("\n", " "); Write(); }
-        public static bool HasKey(string key) => All.ContainsKey(key);
         public static void DeleteKey(string key) { if (All.Remove(key)) Write(); }
         public static void Save() { }
     }
@@ -275,15 +266,13 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        public bool isPlaying { get; private set; }
-        public bool Play() { isPlaying = true; return true; }
-        public void Stop() => isPlaying = false;
+        public bool Play() => true;
+        public void Stop() { }
     }
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
+        public void Play() { }
     }
 
     public class AudioClip : Object
@@ -295,10 +284,9 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool loop;
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; Engine.Out.WriteLine("audio: play " + clip?.name); }
-        public void Stop() { if (isPlaying) Engine.Out.WriteLine("audio: stop " + clip?.name); isPlaying = false; }
+        [NonSerialized] bool playing;
+        public void Play() { playing = true; Engine.Out.WriteLine("audio: play " + clip?.name); }
+        public void Stop() { if (playing) Engine.Out.WriteLine("audio: stop " + clip?.name); playing = false; }
         public void PlayOneShot(AudioClip sound) => Engine.Out.WriteLine("audio: " + sound?.name);
     }
 }
