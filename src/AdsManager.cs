@@ -42,7 +42,6 @@ public class AdsManager : MonoBehaviour
 
 	public void Init()
     {
-		if (isInited) return;
 		isInited = true;
 		adn.init();
 		SetNextAdsTime(0);
@@ -289,7 +288,7 @@ public class AdsManager : MonoBehaviour
 
 	public bool IsBannerAvaliable()
     {
-		return !Configuration.instance.isNoAds && adn != null
+		return !Configuration.instance.isNoAds
 			&& adn.bannerStatus != AdNetwork.BANNER_STATUS.LOADING && adn.bannerStatus != AdNetwork.BANNER_STATUS.FAILED;
     }
 
