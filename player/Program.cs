@@ -2,9 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public class Player
@@ -61,7 +59,7 @@ public class Player
             case "frames": Frames(int.Parse(parts[1])); break;
             case "wait": Frames((int)Math.Round(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture) / Engine.FrameTime)); break;
             case "show": Show(parts.Length > 1 ? string.Join(" ", parts.Skip(1)) : null); break;
-            case "click": Engine.Run(() => Click(parts[1], parts.Length > 2 ? parts[2] : "onClick")); break;
+            case "click": Engine.Run(() => Click(parts[1], parts.Length > 2 ? parts[2] : null)); break;
             case "touch": Input.Touch(float.Parse(parts[1]), float.Parse(parts[2])); output.WriteLine("touch: " + parts[1] + " " + parts[2]); break;
             case "release": Input.Release(); output.WriteLine("release"); break;
             case "pause": Engine.Run(() => Engine.SendToAll("OnApplicationPause", true)); output.WriteLine("paused"); break;
@@ -87,27 +85,23 @@ public class Player
         ? Engine.ActiveObjects().FirstOrDefault(g => g.GetInstanceID().ToString() == target.Substring(1))
         : GameObject.Find(target);
 
+    /// <summary>Presses TARGET's own button, or the one at or under it whose wired call is METHOD (with ARG).</summary>
     void Click(string target, string rest)
     {
         var go = Target(target);
         if (go == null) { output.WriteLine("click: no object " + target); return; }
-        var words = rest.Split(' ', 2);
-        string method = words[0], arg = words.Length > 1 ? words[1] : null;
-        foreach (var c in go.GetComponents<Component>())
+        var words = rest?.Split(' ', 2);
+        string method = words?[0], arg = words?.Length > 1 ? words[1] : null;
+        var button = method == null ? go.GetComponent<Button>()
+            : Engine.ActiveObjects(go).Select(g => g.GetComponent<Button>())
+                .FirstOrDefault(b => b != null && b.call == method && (arg == null || b.argument == arg));
+        if (button == null)
         {
-            if (c.GetType().GetField(method)?.GetValue(c) is UnityEvent e) { output.WriteLine("click: " + go.name + "." + method); e.Invoke(); return; }
-            int given = arg == null ? 0 : 1;
-            var m = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-                .FirstOrDefault(x => x.Name == method && x.GetParameters().Count(p => !p.IsOptional) <= given && x.GetParameters().Length >= given);
-            if (m == null) continue;
-            var args = m.GetParameters().Select(p => p.DefaultValue).ToArray();
-            if (arg != null) args[0] = m.GetParameters()[0].ParameterType == typeof(int) ? int.Parse(arg) : arg;
-            output.WriteLine("click: " + go.name + "." + method + (arg == null ? "" : " " + arg));
-            try { m.Invoke(c, args); }
-            catch (TargetInvocationException ex) { Engine.LogException(ex.InnerException); }
+            output.WriteLine(method == null ? "click: " + go.name + " is no button" : "click: no button under " + go.name + " calls " + rest);
             return;
         }
-        output.WriteLine("click: " + go.name + " has no " + method);
+        output.WriteLine("click: " + button.name + (button.call == null ? "" : " " + button.call + (button.argument == null ? "" : " " + button.argument)));
+        button.Press();
     }
 
     void SceneChange()

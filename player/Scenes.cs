@@ -33,12 +33,21 @@ static class Scenes
         return i;
     }
 
-    static GameObject Btn(Transform parent, string name, string key = null, bool active = true)
+    /// <summary>A button; call (with arg) is the handler the editor wires to it.</summary>
+    static GameObject Btn(Transform parent, string name, string key = null, bool active = true, string call = null, object arg = null)
     {
         var g = Go(parent, name, active);
-        g.AddComponent<Button>();
+        Wire(g, call, arg);
         if (key != null) Label(g.transform, "Text", "", key);
         return g;
+    }
+
+    static Button Wire(GameObject g, string call, object arg = null)
+    {
+        var b = g.AddComponent<Button>();
+        b.call = call;
+        b.argument = arg?.ToString();
+        return b;
     }
 
     static T Add<T>(GameObject g, Action<T> set = null) where T : Component
@@ -125,7 +134,7 @@ static class Scenes
             f.loadingBar = Go(f.canvas.transform, "LoadingBar", false);
             f.loadingProgress = Img(f.loadingBar.transform, "Progress");
             f.percent = Label(f.loadingBar.transform, "Percent");
-            Btn(f.loadingBar.transform, "Abort", "CANCEL");
+            Btn(f.loadingBar.transform, "Abort", "CANCEL", call: "AbortDownload");
             f.overlay = Go(f.canvas.transform, "Overlay", false);
         });
         var loading = Go(null, "Loading");
@@ -134,10 +143,11 @@ static class Scenes
         Label(loading.transform, "Text", "", "LOADING");
     }
 
-    static GameObject SongRow(Transform content, string name, float y, bool opened)
+    static GameObject SongRow(Transform content, string name, float y, bool opened, string call = "ItemClick")
     {
         var row = Go(content, name, false, y);
         row.AddComponent<Image>().sprite = Sprite.Named("row");
+        Wire(row, call);
         Add<SongItem>(row, s =>
         {
             s.nameText = Label(row.transform, "Name");
@@ -145,7 +155,7 @@ static class Scenes
             s.priceText = Label(row.transform, "Price");
             if (opened)
             {
-                s.rankPanel = Go(row.transform, "Rank");
+                s.rankPanel = Btn(row.transform, "Rank", call: "ShowBoard");
                 Label(s.rankPanel.transform, "Text");
             }
             s.star1 = Img(row.transform, "Star1", "star", false).gameObject;
@@ -153,11 +163,11 @@ static class Scenes
             s.star3 = Img(row.transform, "Star3", "star", false).gameObject;
             var disk = Go(row.transform, "Disk");
             s.diskAnim = Go(disk.transform, "DiskImage").AddComponent<Animation>();
-            Btn(disk.transform, "Play");
-            Btn(disk.transform, "Pause", null, false);
+            Btn(disk.transform, "Play", call: "ItemPlaySong");
+            Btn(disk.transform, "Pause", null, false, "ItemPlaySong");
             Img(disk.transform, "Loading", "loading", false);
-            Btn(row.transform, "TryButton", "TRY", false);
-            Btn(row.transform, "VideoButton", "WATCH_A_VIDEO", false);
+            Btn(row.transform, "TryButton", "TRY", false, "ItemClick");
+            Btn(row.transform, "VideoButton", "WATCH_A_VIDEO", false, "ItemClick");
         });
         return row;
     }
@@ -185,27 +195,28 @@ static class Scenes
         h.diskMain = Img(t, "DiskMain", "disk0");
         h.disk = h.diskMain;
         h.listDisks = new[] { Sprite.Named("disk0") };
-        Btn(t, "Play", "PLAY");
-        h.adminButton = Btn(t, "Admin", "ADMIN", false);
+        Btn(t, "Play", "PLAY", call: "Play");
+        h.adminButton = Btn(t, "Admin", "ADMIN", false, "AdminButton_click");
         var gm = Go(t, "GroundMusic");
         Add<GroundMusic>(gm, g => { g.source = gm.AddComponent<AudioSource>(); g.homeMusic = AudioClip.Create("home"); });
         h.groundMusic = gm.GetComponent<GroundMusic>();
 
         var top = TopBarObject(t);
-        Btn(top.transform, "Shop");
-        Btn(top.transform, "FreeGift");
-        Btn(top.transform, "LeaderBoard");
+        Btn(top.transform, "Shop", call: "ShowShop");
+        Btn(top.transform, "FreeGift", call: "ShowFreeVideo");
+        Btn(top.transform, "LeaderBoard", call: "ShowLeaderBoard");
         var video = Go(t, "VideoDiamond");
         h.videoDiamondButton = video;
-        Add<VideoDiamondBtn>(video, v => v.bonusText = Label(Btn(video.transform, "BtnVideo").transform, "Text"));
-        Btn(video.transform, "BtnShop", "SHOP");
+        Add<VideoDiamondBtn>(video, v => v.bonusText = Label(Btn(video.transform, "BtnVideo", call: "Video_Click").transform, "Text"));
+        Btn(video.transform, "BtnShop", "SHOP", call: "BtnDiamondShop_Click");
 
         var bottom = Go(t, "Bottom");
-        h.bottomButtons = new[] { "HomeTab", "BallTab", "AchievementTab", "SettingTab" }.Select(n => Btn(bottom.transform, n)).ToArray();
+        h.bottomButtons = new[] { ("HomeTab", "ShowHome_Click"), ("BallTab", "ShowBallList"), ("AchievementTab", "ShowAchievement"), ("SettingTab", "ShowSettings") }
+            .Select(b => Btn(bottom.transform, b.Item1, call: b.Item2)).ToArray();
         h.achievementBadge = Go(bottom.transform, "Badge", false);
         h.achievementBadgeText = Label(h.achievementBadge.transform, "Text");
-        Btn(t, "DailyGift");
-        Btn(t, "Tips");
+        Btn(t, "DailyGift", call: "ShowDailyGift");
+        Btn(t, "Tips", call: "ShowTips", arg: 1);
 
         // Tab 0: the song list with its row templates.
         var songs = Go(t, "SongList");
@@ -213,7 +224,7 @@ static class Scenes
         var content = Scroll(songs.transform);
         songs.transform.Find("ScrollView").gameObject.AddComponent<ScrollRect>();
         list.container = content;
-        var profile = Btn(Go(Go(content, "Menu").transform, "TopBar").transform, "Profile");
+        var profile = Btn(Go(Go(content, "Menu").transform, "TopBar").transform, "Profile", call: "FacebookLogin_Click");
         Add<LeaderBoardUI>(profile, l =>
         {
             l.profileImage = Img(profile.transform, "Avatar", "avatar", false);
@@ -223,14 +234,14 @@ static class Scenes
         list.lockedItem = SongRow(content, "Locked", -300, false);
         list.videoItem = SongRow(content, "Video", -300, false);
         list.pushItem = SongRow(content, "Push", -300, false);
-        list.payItem = SongRow(content, "Pay", -300, false);
-        list.localItem = SongRow(content, "Local", -300, true);
-        Btn(list.localItem.transform, "Details", "DETAILS");
-        list.stAlbumItem = SongRow(content, "Album", -300, false);
-        Btn(content, "Button1", "ADD_SONG_FREE", false);
-        Btn(content, "Button2", "ADD_SONG_VIDEO", false);
-        Label(Go(Btn(content, "Button3", "ADD_SONG", false).transform, "Icon").transform, "Text");
-        list.upButton = Btn(songs.transform, "Up", null, false);
+        list.payItem = SongRow(content, "Pay", -300, false, "ShopPaySingle");
+        list.localItem = SongRow(content, "Local", -300, false);
+        Btn(list.localItem.transform, "Details", "DETAILS", call: "ShowDetails_Click");
+        list.stAlbumItem = SongRow(content, "Album", -300, false, "ShopPayPackage");
+        Btn(content, "Button1", "ADD_SONG_FREE", false, "UploadButton_Click", 1);
+        Btn(content, "Button2", "ADD_SONG_VIDEO", false, "UploadButton_Click", 2);
+        Label(Go(Btn(content, "Button3", "ADD_SONG", false, "UploadButton_Click", 3).transform, "Icon").transform, "Text");
+        list.upButton = Btn(songs.transform, "Up", null, false, "ScrollToTop");
         list.stBgs = new[] { Sprite.Named("row_hot"), Sprite.Named("row_new") };
 
         // Tab 1: the balls; child i of the container is ball i.
@@ -240,7 +251,7 @@ static class Scenes
             b.ballContainer = Go(balls.transform, "Balls");
             for (int i = 0; i < Balls; i++)
             {
-                var ball = Btn(b.ballContainer.transform, "Ball" + i);
+                var ball = Btn(b.ballContainer.transform, "Ball" + i, call: "Ball_Click", arg: i);
                 Img(ball.transform, "Image", "ball" + (i + 1));
                 Label(Go(ball.transform, "Lock").transform, "Text");
                 Img(ball.transform, "Selected", "selected");
@@ -257,14 +268,14 @@ static class Scenes
             Btn(aContent, "FBLogin", "LOGIN_FACEBOOK", true).transform.localPosition = new Vector3(0, -100, 0);
             Btn(aContent, "FBShare", "SHARE");
             Btn(aContent, "TwitterShare", "SHARE");
-            a.item = Go(aContent, "Item", false);
+            a.item = Btn(aContent, "Item", null, false, "Claim");
             Add<AchievementItem>(a.item, r =>
             {
                 var row = a.item.transform;
                 r.titleText = Label(row, "Title");
                 r.subText = Label(row, "Sub");
                 r.diamondText = Label(Go(row, "Reward").transform, "Text");
-                r.claimBtn = Btn(row, "Claim");
+                r.claimBtn = Btn(row, "Claim", call: "Claim");
                 r.diamondClaimText = Label(r.claimBtn.transform, "Text");
                 r.icon = Img(row, "Icon");
                 r.statusIcon = Img(row, "Status", "status");
@@ -281,15 +292,16 @@ static class Scenes
             Label(sContent, "Title", "", "SETTINGS");
             foreach (var row in new[] { "Sound", "Music" })
             {
-                var image = Img(Btn(sContent, row, row.ToUpper()).transform, "Toggle", "toggle");
+                var image = Img(Btn(sContent, row, row.ToUpper(), call: row + "Toggle").transform, "Toggle", "toggle");
                 Go(image.transform, "Off", false);
                 Label(image.transform, "Text", "", "ON");
                 if (row == "Sound") s.sound = image; else s.music = image;
             }
-            s.langText = Label(Btn(sContent, "Language", "LANGUAGE").transform, "Value");
-            Btn(sContent, "RemoveAds", "REMOVE_ADS");
-            Btn(sContent, "Review", "RATE");
-            Btn(sContent, "Credit", "CREDIT");
+            s.langText = Label(Btn(sContent, "Language", "LANGUAGE", call: "ShowLanguageSelection").transform, "Value");
+            Btn(sContent, "RemoveAds", "REMOVE_ADS", call: "ShowAdsPurchase");
+            Btn(sContent, "Review", "RATE", call: "RateUs");
+            Btn(sContent, "Credit", "CREDIT", call: "ShowCredit");
+            Btn(settings.transform, "Close", "CLOSE", call: "Close");
             s.versionText = Label(settings.transform, "Version");
         });
         h.contentTabs = new[] { songs, balls, achievements, settings };
@@ -308,7 +320,7 @@ static class Scenes
         var t = canvas.transform;
         ui.gameui = Label(t, "TapToPlay", "", "TAP_TO_PLAY").gameObject;
         ui.songName = Label(t, "SongName");
-        ui.songDetailButton = Btn(t, "SongDetails", "DETAILS");
+        ui.songDetailButton = Btn(t, "SongDetails", "DETAILS", call: "ShowSongDetails");
         var top = TopBarObject(t);
         var score = Go(top.transform, "Score");
         top.scoreTextWhite = Label(score.transform, "White", "0");
@@ -316,7 +328,7 @@ static class Scenes
         top.scorePlusAnim = score.AddComponent<Animation>();
         top.highScoreAnim = score.AddComponent<Animation>();
 
-        var pause = Go(t, "Pause", false);
+        var pause = Btn(t, "Pause", null, false, "CountDown");
         Add<PauseUI>(pause, p =>
         {
             p.overlay = Img(pause.transform, "Overlay");
@@ -335,14 +347,14 @@ static class Scenes
             g.bestText = Label(o, "Best");
             g.diamondText = Label(o, "Diamonds");
             g.stars = Enumerable.Range(1, 3).Select(i => Img(o, "Star" + i, "star").gameObject).ToArray();
-            g.unlockBall = Btn(o, "UnlockBall", "NEXT_BALL");
+            g.unlockBall = Btn(o, "UnlockBall", "NEXT_BALL", call: "NextBall_Click");
             Go(Go(g.unlockBall.transform, "Container").transform, "Ball").AddComponent<MeshRenderer>();
-            g.nextSongButton = Btn(o, "NextSong");
+            g.nextSongButton = Btn(o, "NextSong", call: "NextSong_Click");
             g.nextSongText = Label(g.nextSongButton.transform, "Text");
-            Btn(o, "Replay", "REPLAY");
-            Btn(o, "Home", "HOME");
-            Btn(o, "X2Diamond", "X2_DIAMONDS");
-            Btn(o, "LuckySpin", "LUCKY_SPIN");
+            Btn(o, "Replay", "REPLAY", call: "Replay");
+            Btn(o, "Home", "HOME", call: "Home_Click");
+            g.x2Button = Btn(o, "X2Diamond", "X2_DIAMONDS", call: "ShowX2Diamond");
+            g.luckySpinButton = Btn(o, "LuckySpin", "LUCKY_SPIN", call: "ShowLuckySpin");
         });
 
         var tip = Go(t, "TouchTip", false);
@@ -359,12 +371,13 @@ static class Scenes
         Pop<MessagePopup>("MessagePopup", (p, w) =>
         {
             p.message = Label(w, "Message");
-            Btn(w, "Close", "OK");
+            Btn(w, "Close", "OK", call: "Close");
         });
         Pop<NeedDiamonds>("NeedDiamonds", (p, w) =>
         {
             p.title = Label(w, "Title");
-            Btn(w, "Video", "WATCH_A_VIDEO");
+            Btn(w, "Video", "WATCH_A_VIDEO", call: "Video_Click");
+            Btn(w, "Close", "CLOSE", call: "Close");
         });
         Pop<Shop>("Shop", (p, w) =>
         {
@@ -373,11 +386,12 @@ static class Scenes
             for (int i = 0; i <= 5; i++)
             {
                 var package = Go(w, "Package" + i, true, -200);
-                Label(Btn(package.transform, "Btn").transform, "Text");
+                Label(Btn(package.transform, "Btn", call: i == 0 ? "Video_Click" : "PurchasePackage", arg: i == 0 ? null : (object)i).transform, "Text");
                 Label(package.transform, "Title", i == 0 ? "" : "Package " + i, i == 0 ? "WATCH_A_VIDEO" : null);
                 var amount = Label(package.transform, "Text", amounts[i]);
                 if (i == 0) package.AddComponent<VideoDiamondBtn>().bonusText = amount;
             }
+            Btn(w, "Close", "CLOSE", call: "Close");
         });
         Pop<FreeVideo>("FreeVideo", (p, w) =>
         {
@@ -388,7 +402,7 @@ static class Scenes
             FreeVideoItem Row(string name, FREEVIDEO_TYPE type, bool active)
             {
                 var row = Go(p.container, name, active, -100);
-                row.AddComponent<Button>();
+                Wire(row, "Button_Click");
                 var item = row.AddComponent<FreeVideoItem>();
                 item.type = type;
                 item.title = Label(row.transform, "Title");
@@ -396,42 +410,43 @@ static class Scenes
                 item.bg = Img(row.transform, "Icon");
                 item.ballPreview = Img(row.transform, "Ball", null, false);
                 Img(row.transform, "Image", "gift");
-                Btn(row.transform, "Play", "PLAY", false);
+                Btn(row.transform, "Play", "PLAY", false, "Button_Click");
                 item.giftColorInactive = new Color(0.5f, 0.5f, 0.5f);
                 return item;
             }
             Row("Gift", FREEVIDEO_TYPE.HOURLY, true);
-            p.buttonVideoDiamond = Btn(p.container, "FreeDiamond", "WATCH_A_VIDEO");
+            p.buttonVideoDiamond = Btn(p.container, "FreeDiamond", "WATCH_A_VIDEO", call: "Video_Click");
             p.buttonVideoDiamond.AddComponent<VideoDiamondBtn>().bonusText = Label(p.buttonVideoDiamond.transform, "Bonus");
             p.button = Row("Item", FREEVIDEO_TYPE.SONG, false).gameObject;
-            Btn(w, "Close", "CLOSE");
+            Btn(w, "Close", "CLOSE", call: "Close");
         }, false);
         Pop<DailyGift>("DailyGift", (p, w) =>
         {
             Label(w, "Title", "", "DAILY_GIFT");
             p.dayText = Label(w, "Day");
             p.diamondText = Label(w, "Diamonds");
-            p.claimButton = Btn(w, "Claim", "CLAIM");
+            p.claimButton = Btn(w, "Claim", "CLAIM", call: "Claim");
+            Btn(w, "Close", "CLOSE", call: "Close");
         });
         Pop<Tips>("Tips", (p, w) =>
         {
             p.title1 = Label(w, "Title1", "", "TIPS").gameObject;
             p.title2 = Label(w, "Title2", "", "DOWNLOADING").gameObject;
             Label(w, "Text", "", "TIPS_TEXT");
-            p.closeBtn = Btn(w, "Close", "CLOSE");
+            p.closeBtn = Btn(w, "Close", "CLOSE", call: "Close");
         });
         Pop<AchievementPopUp>("AchievementPopUp", (p, w) =>
         {
             p.achievementName = Label(w, "Name");
             p.diamondText = Label(w, "Diamonds");
-            Btn(w, "Claim", "CLAIM");
+            Btn(w, "Claim", "CLAIM", call: "Claim");
         });
         Pop<RateUs>("RateUs", (p, w) =>
         {
             Label(w, "Text", "", "RATE_US_TEXT");
-            Btn(w, "Rate", "RATE");
-            Btn(w, "Later", "LATER");
-            Btn(w, "DontAsk", "DONT_ASK");
+            Btn(w, "Rate", "RATE", call: "Rate");
+            Btn(w, "Later", "LATER", call: "RateLater");
+            Btn(w, "DontAsk", "DONT_ASK", call: "DontAsk");
         });
         Pop<Credit>("Credit", (p, w) =>
         {
@@ -441,7 +456,7 @@ static class Scenes
         Pop<DevInfo>("DevInfo", (p, w) =>
         {
             p.info = Label(w, "Info");
-            Btn(w, "Close", "CLOSE");
+            Btn(w, "Close", "CLOSE", call: "Close");
         });
         Pop<LanguageSelection>("LanguageSelection", (p, w) =>
         {
@@ -449,25 +464,29 @@ static class Scenes
             foreach (var language in new[] { "English", "Vietnamese" })
                 Label(Btn(p.langContainer.transform, language).transform, "LangText", "", language.ToUpper());
             p.langActive = Img(p.langContainer.transform, "Active", "selected").gameObject;
+            Btn(w, "Close", "CLOSE", call: "Close");
         });
         Pop<AdsPurchase>("AdsPurchase", (p, w) =>
         {
             Label(w, "Text", "", "REMOVE_ADS");
-            Btn(w, "Buy", "BUY");
+            Btn(w, "Buy", "BUY", call: "PurchaseButton");
+            Btn(w, "Close", "CLOSE", call: "Close");
         });
         Pop<SongDetails>("SongDetails", (p, w) =>
         {
             p.songLocalContainer = Go(w, "Local");
             p.songRemoteContainer = Go(w, "Remote");
             p.title = new[] { Label(p.songLocalContainer.transform, "Title"), Label(p.songRemoteContainer.transform, "Title") };
-            Btn(p.songLocalContainer.transform, "Remove", "REMOVE");
+            Btn(p.songLocalContainer.transform, "Remove", "REMOVE", call: "Remove");
             p.info = Label(p.songRemoteContainer.transform, "Info");
-            p.youtubeButton = Btn(p.songRemoteContainer.transform, "YouTube", "YOUTUBE");
+            p.youtubeButton = Btn(p.songRemoteContainer.transform, "YouTube", "YOUTUBE", call: "ShowYouTube");
+            Btn(w, "Close", "CLOSE", call: "Close");
         });
         Pop<FileSelector>("FileSelector", (p, w) =>
         {
             p.folderText = Label(w, "Folder");
-            Btn(w, "Up", "UP");
+            Btn(w, "Up", "UP", call: "Up");
+            Btn(w, "Close", "CLOSE", call: "Close");
             p.container = Scroll(w);
             p.item = Btn(p.container, "Entry", null, false);
             Label(p.item.transform, "Text");
@@ -475,12 +494,13 @@ static class Scenes
         Pop<PermissionNeeded>("PermissionNeeded", (p, w) =>
         {
             Label(w, "Text", "", "PERMISSION_NEEDED");
-            Btn(w, "Confirm", "OK");
+            Btn(w, "Confirm", "OK", call: "Confirm");
         });
         Pop<UnlockPushSong>("UnlockPushSong", (p, w) =>
         {
             p.title = Label(w, "Title");
-            Btn(w, "Unlock", "WATCH_A_VIDEO");
+            Btn(w, "Unlock", "WATCH_A_VIDEO", call: "Unlock_Click");
+            Btn(w, "Cancel", "CLOSE", call: "Cancel");
         });
         Pop<BoardManager>("LeaderBoard", (p, w) =>
         {
@@ -501,6 +521,8 @@ static class Scenes
             p.friendButton = Img(tabs.transform, "FriendsActive", "tab").gameObject;
             p.globalButton = Img(tabs.transform, "GlobalActive", "tab").gameObject;
             p.activeTab = p.friendButton;
+            Btn(tabs.transform, "Friends", call: "ShowFriendsBoard");
+            Btn(tabs.transform, "Global", call: "ShowGlobalBoard");
             p.container = Scroll(w);
             BoardItem Row(Transform parent, string name, bool active)
             {
@@ -517,13 +539,14 @@ static class Scenes
             p.boardItem = Row(p.container, "Item", false);
             p.boardItemMe = Row(w, "Me", false);
             p.loading = Img(w, "Loading", "loading").gameObject;
-            p.facebookLogin = Btn(w, "FacebookLogin", "LOGIN_FACEBOOK");
-            Btn(w, "Close", "CLOSE");
+            p.facebookLogin = Btn(w, "FacebookLogin", "LOGIN_FACEBOOK", call: "FacebookLogin_Click");
+            Btn(w, "Close", "CLOSE", call: "Close");
         }, false);
         Pop<X2Diamond>("X2Diamond", (p, w) =>
         {
             p.diamondText = Label(w, "Diamonds");
-            Btn(w, "Video", "WATCH_A_VIDEO");
+            Btn(w, "Video", "WATCH_A_VIDEO", call: "X2Diamond_Click");
+            Btn(w, "Close", "CLOSE", call: "Close");
         });
         Pop<LuckySpin>("LuckySpin", (p, w) =>
         {
@@ -538,20 +561,22 @@ static class Scenes
                 if (i != 3) Label(slot.transform, "Text");
                 else
                 {
+                    Wire(slot, "BallSong_Click");
                     Go(slot.transform, "Ball", false).AddComponent<MeshRenderer>();
                     Label(Go(slot.transform, "Song", false).transform, "Text");
                 }
                 return slot;
             }).ToList();
             p.activeBg = Img(wheel, "ActiveBg", "active").gameObject;
-            p.spinText = Label(Btn(Go(w, "Spin").transform, "Btn").transform, "Text");
-            p.closeBtn = Btn(w, "Close", "CLOSE", false);
+            p.spinText = Label(Btn(Go(w, "Spin").transform, "Btn", call: "Spin_Click").transform, "Text");
+            p.closeBtn = Btn(w, "Close", "CLOSE", false, "Close");
             p.effect = Go(w, "Effect").AddComponent<ParticleSystem>();
         });
         Pop<Challenge>("Challenge", (p, w) =>
         {
             Label(w, "Title", "", "NEW_CHALLENGE");
             p.desc = Label(w, "Desc");
+            Btn(w, "Close", "CLOSE", call: "Close");
         });
         for (int style = 0; style <= 1; style++)
             Prefab("ContinueUI/ContinueUI" + style, () =>
@@ -559,9 +584,9 @@ static class Scenes
                 var root = Go(null, "ContinueUI", false);
                 var c = root.AddComponent<ContinueUI>();
                 Label(root.transform, "Title", "", "CONTINUE");
-                Btn(root.transform, "Video", "WATCH_A_VIDEO");
-                c.priceText = Label(Btn(root.transform, "Diamond").transform, "Price");
-                Btn(root.transform, "Cancel", "NO_THANKS");
+                Btn(root.transform, "Video", "WATCH_A_VIDEO", call: "Video_Click");
+                c.priceText = Label(Btn(root.transform, "Diamond", call: "Diamond_Click").transform, "Price");
+                Btn(root.transform, "Cancel", "NO_THANKS", call: "Cancel");
                 return root;
             });
     }

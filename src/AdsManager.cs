@@ -380,6 +380,7 @@ public class AdsManager : MonoBehaviour
     {
 		if (rewardCompleteStep > 0) return;
 		rewardCompleteStep = 1;
+		SetNextAdsTime(2);
 
 		switch (rewardType)
 		{
@@ -457,6 +458,8 @@ public class AdsManager : MonoBehaviour
 			case VIDEOREWARD.UPLOADSONG:
 				if (SongList.instance != null)
 				{
+					// The video paid for this import: the file selector takes no price after it.
+					SongList.instance.buttonType = 2;
 					SongList.instance.AskConfirmPermission(0.3f);
 				}
 				break;
@@ -492,9 +495,6 @@ public class AdsManager : MonoBehaviour
 
 	public void RewardedVideoAdShowFailedEvent(string error)
 	{
-		// A failed show still grants the reward.
-		CheckCompleteAdRewarded();
-
 		ToggleGameActivities(false);
 
 		AnalyticHelper.Rad(Click_Impression.showfailed, rewardType, rewardItemName);

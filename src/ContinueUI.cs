@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Offered after a fall: continue by video or for price diamonds; short of diamonds, the shop
-/// opens and the payment waits for it to close. Cancel shows the result screen.
+/// opens and the payment waits for it to close. Cancel ends the run at the result screen.
 /// </summary>
 public class ContinueUI : MonoBehaviour {
     public int price = 50;
@@ -49,6 +49,6 @@ public class ContinueUI : MonoBehaviour {
     public void Cancel() {
         waitPay = false;
         gameObject.SetActive(false);
-        UIController.ui.gameover.SetActive(true);
+        GameController.controller.Completed();
     }
 }

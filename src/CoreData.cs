@@ -101,7 +101,11 @@ public class CoreData : MonoBehaviour {
         return songs.Count == 0 ? null : songs[UnityEngine.Random.Range(0, songs.Count)];
     }
 
+    /// <summary>The Total board's score is the sum of the song bests, as TopBar sums it.</summary>
     public static int GetBestScore(string id) {
+        if (id == "Total") {
+            return RemoteFilesData.instance.songList.Keys.Sum(song => GetBestScore(song));
+        }
         return PlayerPrefs.GetInt("bestscore" + id, 0);
     }
 

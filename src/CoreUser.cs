@@ -54,14 +54,35 @@ public class CoreUser : MonoBehaviour {
                 TopBar.instance.UpdateDiamond(login.diamond, Income_Type.ACHIEVEMENT);
                 AchievementObj.CheckTypes(new AchievementType[] { AchievementType.LOGIN_1ST });
             }
+            SaveScores();
             if (onLogged != null) {
                 onLogged();
             }
-            if (LeaderBoardUI.instance != null) {
+            // An inactive profile takes the photo when it is shown again.
+            if (LeaderBoardUI.instance != null && LeaderBoardUI.instance.gameObject.activeInHierarchy) {
                 LeaderBoardUI.instance.SetProfilePhoto(user.photoUrl);
             }
             ReloadFriends(true);
         });
+    }
+
+    /// <summary>
+    /// Writes the signed-in user's entry as the boards read it: Users/auId (name, photoUrl, scores)
+    /// and LeaderBoards/board/auId for each best score above 0, Total among them.
+    /// </summary>
+    public void SaveScores() {
+        if (user == null) {
+            return;
+        }
+        Dictionary<string, int> scores = new[] { "Total" }.Concat(RemoteFilesData.instance.songList.Keys.Select(Util.SongToBoardId))
+            .Select(board => new KeyValuePair<string, int>(board, CoreData.GetBestScore(Util.BoardToSongId(board))))
+            .Where(score => score.Value > 0).ToDictionary(score => score.Key, score => score.Value);
+        FirebaseSDK.instance.db.Child("Users").Child(user.auId).SetValueAsync(new Dictionary<string, object> {
+            { "name", user.name }, { "photoUrl", user.photoUrl }, { "scores", scores }
+        });
+        foreach (KeyValuePair<string, int> score in scores) {
+            FirebaseSDK.instance.db.Child("LeaderBoards").Child(score.Key).Child(user.auId).SetValueAsync(score.Value);
+        }
     }
 
     /// <summary>Reloads the friends' profiles; askFacebook first asks Facebook who they are.</summary>

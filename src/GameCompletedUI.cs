@@ -8,7 +8,7 @@ using UnityEngine.UI;
 public class GameCompletedUI : MonoBehaviour {
     public Text scoreText, bestText, diamondText, nextSongText;
     public GameObject[] stars;
-    public GameObject unlockBall, nextSongButton;
+    public GameObject unlockBall, nextSongButton, x2Button, luckySpinButton;
 
     private int nextBall = -1;
     private Item nextSong;
@@ -60,10 +60,12 @@ public class GameCompletedUI : MonoBehaviour {
         Util.GoToGamePlay(nextSong.path);
     }
 
+    /// <summary>The round's diamonds are paid once more and shown doubled; x2 is offered once a round.</summary>
     public void X2DiamondFinish() {
         TopBar.instance.UpdateDiamond(GameController.controller.diamond, Income_Type.VIDEO_X2);
         GameController.controller.diamond *= 2;
         diamondText.text = "+" + GameController.controller.diamond;
+        x2Button.SetActive(false);
     }
 
     public void ShowX2Diamond() {
@@ -71,8 +73,10 @@ public class GameCompletedUI : MonoBehaviour {
         Util.ShowPopUp("X2Diamond");
     }
 
+    /// <summary>The wheel is offered once a round.</summary>
     public void ShowLuckySpin() {
         SoundManager.instance.PlayGameButton();
+        luckySpinButton.SetActive(false);
         Util.ShowPopUp("LuckySpin");
     }
 

@@ -103,24 +103,30 @@ public class GameController : MonoBehaviour {
         Prepare();
     }
 
-    void Completed() {
+    /// <summary>Ends the run, at the last note or at the result screen after a fall: its stars from the notes passed.</summary>
+    public void Completed() {
         over = true;
         string song = Spawner.s.song.path;
         stars = notes.Count == 0 ? 3 : Mathf.Clamp(Mathf.FloorToInt(3f * score / notes.Count), 1, 3);
         if (score > CoreData.GetBestScore(song)) {
             CoreData.SetBestScore(score, song);
+            CoreUser.instance.SaveScores();
         }
         if (stars > CoreData.GetBestStars(song)) {
             CoreData.SetBestStars(stars, song);
         }
         PlayerPrefs.SetInt("PlayCount", PlayerPrefs.GetInt("PlayCount", 0) + 1);
+        // Every note scored: a continue skips the missed note, so a run with one never counts.
+        if (score == notes.Count) {
+            PlayerPrefs.SetInt("perfect_count", PlayerPrefs.GetInt("perfect_count", 0) + 1);
+        }
         if (diamond > 0) {
             TopBar.instance.UpdateDiamond(diamond, Income_Type.GAMEPLAY);
         }
         AdsManager.instance.RequestInterstitialVideo();
         AchievementObj.CheckTypes(new AchievementType[] {
             AchievementType.SCORE_100, AchievementType.SCORE_250, AchievementType.SCORE_500, AchievementType.SCORE_1000,
-            AchievementType.STARS_1, AchievementType.STARS_10, AchievementType.STARS_ALL
+            AchievementType.STARS_1, AchievementType.STARS_10, AchievementType.STARS_ALL, AchievementType.PERFECT_10
         });
         if (Configuration.instance.isTutorial) {
             Configuration.instance.isTutorial = false;

@@ -12,7 +12,8 @@ public class LeaderBoardUI : MonoBehaviour {
         instance = this;
     }
 
-    void Start() {
+    // Runs each time the profile is shown, so a sign-in made while it was hidden shows too.
+    void OnEnable() {
         if (CoreUser.instance.user != null) {
             SetProfilePhoto(CoreUser.instance.user.photoUrl);
 

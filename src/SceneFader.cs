@@ -252,6 +252,8 @@ public class SceneFader : MonoBehaviour {
 
     public void AbortDownload() {
         StopAllCoroutines();
+        // The song's download stops too: nothing of it is saved.
+        RemoteFilesData.instance.StopAllCoroutines();
 
         canvas.SetActive(false);
         isAnimated = false;

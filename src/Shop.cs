@@ -112,9 +112,8 @@ public class Shop : PopupUI
             InAppPurchaser.instance.BuyProduct(id);
         }
 
-        string price = transform.Find("Window/Package" + id + "/Title").GetComponent<Text>().text;
-        // Reports whatever text sits in the Title element, which Start overwrote with the package
-        // name.
+        // Reports the price on the package's button label, which Start fills.
+        string price = transform.Find("Window/Package" + id + "/Btn").GetChild(0).GetComponent<Text>().text;
         AnalyticHelper.IAP_Click(InAppPurchaser.instance.GetProductID(id), price, originalPrice[id - 1]);
     }
 

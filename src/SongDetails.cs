@@ -50,7 +50,7 @@ public class SongDetails : PopupUI
                 info.transform.localPosition = Util.SetPositionY(info.transform.localPosition, info.transform.localPosition.y + 120);
             }
 
-            if (!string.IsNullOrEmpty(song.linkYoutube))
+            if (!string.IsNullOrEmpty(song.info))
             {
                 // Literal "\n" pairs in stored info become real line breaks.
                 info.text = song.info.Replace(@"\n", "\n");

@@ -77,17 +77,11 @@ public class TopBar : MonoBehaviour
         }
         else
         {
-            if (change < 0)
-            {
-                updateSign = -1;
-            }
-            else
-            {
-                updateSign = 1;
-            }
-            // Amount is stored as a magnitude and updateSign gives the direction, so a pending
-            // gain and a spend queued together are mixed.
-            updateAmount += updateSign * change;
+            // The change is netted with what is still pending: the sum gives the direction
+            // (updateSign) and the magnitude.
+            int pending = updateSign * updateAmount + change;
+            updateSign = pending < 0 ? -1 : 1;
+            updateAmount = Mathf.Abs(pending);
             // Step is about four times the amount per second, e.g. 500 at 0.02s per frame gives 40
             // per frame; at least 1 so it always ends.
             updateAmountFrame = (int)(Time.deltaTime * updateAmount) * 4;
@@ -122,15 +116,9 @@ public class TopBar : MonoBehaviour
         }
         yield return new WaitForSeconds(0.4f);
         diamondPlusText.transform.gameObject.SetActive(false);
-        if (amount < 0)
-        {
-            updateSign = -1;
-        }
-        else
-        {
-            updateSign = 1;
-        }
-        updateAmount += updateSign * amount;
+        int pending = updateSign * updateAmount + amount;
+        updateSign = pending < 0 ? -1 : 1;
+        updateAmount = Mathf.Abs(pending);
         updateAmountFrame = (int)(Time.deltaTime * updateAmount) * 4;
         if (updateAmountFrame == 0)
         {

@@ -49,10 +49,9 @@ public class X2Diamond : PopupUI
 
     public void X2DiamondFinish()
     {
-        // Adds the current amount once more as a video reward, then doubles the field so the shown
-        // total matches, e.g. 30 adds 30 and shows 60.
-        TopBar.instance.UpdateDiamond(GameController.controller.diamond, Income_Type.VIDEO_X2);
-        GameController.controller.diamond = GameController.controller.diamond * 2;
+        // The result screen adds the current amount once more as a video reward and shows the
+        // doubled total, e.g. 30 adds 30 and shows 60.
+        UIController.ui.gameover.GetComponent<GameCompletedUI>().X2DiamondFinish();
         Close();
     }
 

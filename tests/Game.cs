@@ -3,7 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -61,6 +65,45 @@ public class Game
     }
 
     public static GameObject Row(string song) => SongList.instance.items[song];
+
+    /// <summary>Serves the backend's songs over http on this machine, each file after its delay in ms; answers the address.</summary>
+    public string SlowSongServer(Dictionary<string, int> delays)
+    {
+        var free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        string address = "http://localhost:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+        free.Stop();
+        var listener = new HttpListener();
+        listener.Prefixes.Add(address);
+        listener.Start();
+        Task.Run(async () =>
+        {
+            while (true)
+            {
+                var context = await listener.GetContextAsync();
+                _ = Task.Run(async () =>
+                {
+                    string name = context.Request.Url.AbsolutePath.Trim('/');
+                    await Task.Delay(delays.GetValueOrDefault(name));
+                    string file = Path.Combine(Backend, "songs", name);
+                    if (File.Exists(file)) context.Response.OutputStream.Write(File.ReadAllBytes(file));
+                    else context.Response.StatusCode = 404;
+                    context.Response.Close();
+                });
+            }
+        });
+        return address;
+    }
+
+    /// <summary>Runs frames in real time until done (10 s at most), as answers from a server take it.</summary>
+    public void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 1000 && !done(); i++)
+        {
+            Do("frames 1");
+            Thread.Sleep(10);
+        }
+    }
 
     public string Output => output.ToString();
     public string Pref(string key) => PlayerPrefs.GetString(key, null);

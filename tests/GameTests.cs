@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -58,13 +59,20 @@ public class GameTests
     }
 
     [Fact]
-    public void AnAbortedDownloadGoesHome()
+    public void AnAbortedDownloadSavesNothingAndTheNextSongPlays()
     {
-        var game = Playing();
-        game.Do("click Home Play\nframes 3\nclick SceneFader AbortDownload\nwait 2");
-        Assert.DoesNotContain("scene: Theme0", game.Output);
+        var game = new Game(new Dictionary<string, string> { ["CurrentSong"] = "song2.mp3" });
+        game.Start("--songs", game.SlowSongServer(new Dictionary<string, int> { ["song2.mp3"] = 300, ["song1.mp3"] = 900 }));
+        game.Until(() => SongList.instance?.items.ContainsKey("song1.mp3") == true);
+        game.Do("click Home Play\nframes 15\nclick SceneFader AbortDownload\nwait 1");
         Assert.True(Game.Active("Home/SongList"));
         Assert.False(SceneFader.instance.canvas.activeSelf);
+        game.Click(Game.Row("song1.mp3"), "ItemClick");
+        game.Until(() => game.Output.Contains("superpowered: load"));
+        game.Do("wait 1");
+        Assert.Contains("superpowered: load " + Path.Combine(game.Data, "songs", "song1.mp3") + "\n", game.Output.Replace("\r", ""));
+        Assert.Contains("scene: Theme0", game.Output);
+        Assert.False(File.Exists(Path.Combine(game.Data, "songs", "song2.mp3")));
     }
 
     [Fact]
@@ -87,6 +95,7 @@ public class GameTests
         Assert.Equal(3, CoreData.GetBestStars("song2.mp3"));
         Assert.Equal(1, game.IntPref("PlayCount"));
         Assert.Equal(1, game.IntPref("Diamonds"));
+        Assert.Equal(1, AchievementObj.GetByType(AchievementType.PERFECT_10).current);
         Assert.Contains("ironsource: interstitial", game.Output);
     }
 
@@ -107,6 +116,7 @@ public class GameTests
         Assert.Contains("superpowered: play song2.mp3 at 2000 ms", game.Output);
         Assert.True(Game.Active("UICanvas/GameOver"));
         Assert.Equal("11", Game.Text("UICanvas/GameOver/Score"));
+        Assert.Equal(0, game.IntPref("perfect_count"));
     }
 
     [Fact]
@@ -125,6 +135,9 @@ public class GameTests
         Assert.Equal(1, game.IntPref("revive"));
         game.Do("touch 1 1\nwait 1\nrelease\nwait 1\nclick UICanvas/ContinueUI(Clone) Cancel");
         Assert.True(Game.Active("UICanvas/GameOver"));
+        Assert.Equal("3", Game.Text("UICanvas/GameOver/Best"));
+        Assert.Equal(3, CoreData.GetBestScore("song2.mp3"));
+        Assert.Equal(1, game.IntPref("PlayCount"));
     }
 
     [Fact]
@@ -136,6 +149,7 @@ public class GameTests
         Assert.True(Game.Active("UICanvas/Pause/PauseText"));
         int at = (int)GameController.controller.pauseTime;
         Assert.InRange(at, 900, 1100);
+        SuperpoweredSDK.instance.SetPosition(0);
         game.Do("click UICanvas/Pause CountDown");
         Assert.Equal("2", Game.Text("UICanvas/Pause/CountDown"));
         game.Do("wait 1.1");
@@ -182,6 +196,8 @@ public class GameTests
         Assert.Equal(2, GameController.controller.diamond);
         Assert.False(Game.Active("UICanvas/X2Diamond(Clone)"));
         Assert.True(Game.Active("UICanvas/GameOver/UnlockBall/Container/Ball"));
+        Assert.Equal("+2", Game.Text("UICanvas/GameOver/Diamonds"));
+        Assert.False(Game.Active("UICanvas/GameOver/X2Diamond"));
     }
 
     [Fact]
@@ -190,25 +206,43 @@ public class GameTests
         var game = Playing();
         game.Do("click Home Play\nwait 2\ntouch 1 1\nwait 7\nrelease\nclick UICanvas/GameOver ShowLuckySpin\nwait 1");
         Assert.Equal("+5", Game.Text("UICanvas/LuckySpin(Clone)/Window/Wheel/1/Text"));
+        Assert.False(Game.Active("UICanvas/GameOver/LuckySpin"));
+        var wheel = new List<GameObject>(LuckySpin.instance.items);
         for (int spin = 1; spin <= 3; spin++)
         {
+            // The draw the wheel makes: a slot named n weighs (5 - n) * 10.
+            Random.InitState(spin);
+            int value = Random.Range(0, wheel.Sum(Weight)), at = 0;
+            while (value >= Weight(wheel[at])) value -= Weight(wheel[at++]);
+            var slot = wheel[at];
+            wheel.Remove(slot);
             int diamonds = game.IntPref("Diamonds");
-            bool ball = CoreData.IsOpenBall(LuckySpinBall());
+            Random.InitState(spin);
             game.Do("click UICanvas/LuckySpin(Clone) Spin_Click\nwait 15");
-            Assert.True(game.IntPref("Diamonds") > diamonds || CoreData.IsOpenBall(LuckySpinBall()) != ball
-                || Game.Active("UICanvas/LuckySpin(Clone)/Window/Wheel/4/Song/Text"));
+            if (slot.transform.Find("Text") != null)
+                Assert.Equal(diamonds + int.Parse(slot.transform.Find("Text").GetComponent<UnityEngine.UI.Text>().text), game.IntPref("Diamonds"));
+            else if (slot.transform.Find("Ball").gameObject.activeSelf) Assert.True(CoreData.IsOpenBall(Prize<int>("activeBall")));
+            else Assert.Equal(SONGTYPE.OPEN, CoreData.GetSongType(Prize<Item>("activeSong").path, "LOCK"));
             Assert.Equal(spin == 3, Game.Active("UICanvas/LuckySpin(Clone)/Window/Close"));
         }
         Assert.Equal(4, LuckySpin.instance.items.Count);
         Assert.Contains("Lucky_Spin count=3", game.Output);
     }
 
-    static int LuckySpinBall() => (int)typeof(LuckySpin).GetField("activeBall", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(LuckySpin.instance);
+    static int Weight(GameObject slot) => (5 - int.Parse(slot.name)) * 10;
+    static T Prize<T>(string field) => (T)typeof(LuckySpin).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(LuckySpin.instance);
 
     [Fact]
     public void SongDetailsShowInTheGameAndAMessageCanLeadToTheResult()
     {
-        var game = Playing();
+        var game = new Game(new Dictionary<string, string> { ["CurrentSong"] = "song1.mp3" });
+        string list = Path.Combine(game.Backend, "songs", "songlist.json");
+        File.WriteAllText(list, File.ReadAllText(list).Replace("\"info\": \"\"", "\"info\": \"Only the beat.\""));
+        game.Start().Do("click Home Play\nwait 2\nclick UICanvas ShowSongDetails\nwait 1");
+        Assert.Equal("Only the beat.", Game.Text("UICanvas/SongDetails(Clone)/Window/Remote/Info"));
+        Assert.False(Game.Active("UICanvas/SongDetails(Clone)/Window/Remote/YouTube"));
+
+        game = Playing();
         game.Do("click Home Play\nwait 2\nclick UICanvas ShowSongDetails\nwait 1");
         Assert.Equal("A warm night by the sea.\nPiano and strings.", Game.Text("UICanvas/SongDetails(Clone)/Window/Remote/Info"));
         Assert.False(Game.Active("UICanvas/SongName"));

@@ -46,7 +46,7 @@ public class HomeTests
         Assert.True(Game.Active("Home/SongList/ScrollView/Viewport/Content/Button1"));
         Assert.True(items["song2.mp3"].transform.localPosition.y < items["song1.mp3"].transform.localPosition.y);
         SongList.instance.container.anchoredPosition = new Vector2(0, 400);
-        game.Do("click Home/SongList ScrollChange");
+        SongList.instance.ScrollChange();
         Assert.True(Game.Active("Home/SongList/Up"));
     }
 
@@ -141,7 +141,6 @@ public class HomeTests
     public void AnImportedSongBecomesARowThatStaysAndCanBeRemoved()
     {
         var game = new Game().Start();
-        game.Do("click Home/SongList/ScrollView/Viewport/Content/Button1 UploadButton_Click 1");
         game.Do("click Home/SongList UploadButton_Click 1\nwait 1");
         Assert.True(Game.Active("FileSelector(Clone)"));
         game.Do("click FileSelector(Clone)/Window/ScrollView/Viewport/Content/Entry(Clone)");
@@ -150,6 +149,7 @@ public class HomeTests
         string song = Path.Combine(game.Backend, "storage", "Music", "My Song.mp3");
         Assert.True(RemoteFilesData.instance.IsLocalSong(song));
         Assert.Equal("My Song", Game.Text("Home/SongList/ScrollView/Viewport/Content/Local(Clone)/Name"));
+        Assert.False(Game.Active("Home/SongList/ScrollView/Viewport/Content/Local(Clone)/Rank"));
         Assert.True(Game.Active("Home/SongList/ScrollView/Viewport/Content/Button2"));
 
         game.Restart();
@@ -183,12 +183,17 @@ public class HomeTests
     [Fact]
     public void ImportsAfterTheFreeOnePayByVideoOrDiamonds()
     {
-        var game = new Game(new Dictionary<string, string> { ["Diamonds"] = "80", ["LocalSongs"] = "/a.mp3|/b.mp3|/c.mp3" }).Start();
+        var game = new Game(new Dictionary<string, string> { ["Diamonds"] = "180", ["LocalSongs"] = "/a.mp3|/b.mp3|/c.mp3" }).Start();
         Assert.True(Game.Active("Home/SongList/ScrollView/Viewport/Content/Button3"));
         Assert.Equal("50", Game.Text("Home/SongList/ScrollView/Viewport/Content/Button3/Icon/Text"));
-        game.Do("click Home/SongList UploadButton_Click 3\nwait 1\nclick FileSelector(Clone)/Window/ScrollView/Viewport/Content/Entry(Clone)");
-        game.Do("click FileSelector(Clone)/Window/ScrollView/Viewport/Content/Entry(Clone)\nwait 1");
-        Assert.Equal(30, game.IntPref("Diamonds"));
+        const string entry = "click FileSelector(Clone)/Window/ScrollView/Viewport/Content/Entry(Clone)\n";
+        game.Do("click Home/SongList UploadButton_Click 3\nwait 1\n" + entry + entry + "wait 1");
+        Assert.Equal(130, game.IntPref("Diamonds"));
+        // Short of the price after a ball, the need-more video pays for the next import.
+        game.Do("click Home ShowBallList\nclick Home/BallList Ball_Click 1\nclick Home ShowHome_Click\nclick Home/SongList UploadButton_Click 3\nwait 1");
+        game.Do("click NeedDiamonds(Clone) Video_Click\nwait 1\n" + entry + entry + "wait 1");
+        Assert.Equal(0, game.IntPref("Diamonds"));
+        Assert.False(Game.Active("FileSelector(Clone)"));
         game.Do("click Home/SongList UploadButton_Click 2\nwait 1");
         Assert.Contains("rewarded video", game.Output);
         Assert.True(Game.Active("FileSelector(Clone)"));

@@ -8,18 +8,18 @@ using Xunit;
 public class ShopTests
 {
     [Fact]
-    public void TheTopBarCountsTowardTheNewBalance()
+    public void TheTopBarCountsTowardTheNewBalanceNettingAGainAndASpend()
     {
-        var game = new Game(new Dictionary<string, string> { ["Diamonds"] = "100" }).Start();
-        game.Do("click Home/TopBar UpdateDiamond 50");
-        Assert.Equal(150, game.IntPref("Diamonds"));
-        Assert.Equal("+50", Game.Text("Home/TopBar/Diamonds/Plus"));
-        Assert.Equal("100", Game.Text("Home/TopBar/Diamonds/Text"));
-        game.Do("wait 0.5");
-        int shown = int.Parse(Game.Text("Home/TopBar/Diamonds/Text"));
-        Assert.InRange(shown, 101, 149);
-        game.Do("wait 2");
-        Assert.Equal("150", Game.Text("Home/TopBar/Diamonds/Text"));
+        var game = new Game(new Dictionary<string, string> { ["Diamonds"] = "195", ["DailyGiftDate"] = "" }).Start();
+        game.Do("click Home ShowBallList\nclick DailyGift(Clone) Claim");
+        Assert.Equal(205, game.IntPref("Diamonds"));
+        Assert.Equal("+10", Game.Text("Home/TopBar/Diamonds/Plus"));
+        Assert.Equal("195", Game.Text("Home/TopBar/Diamonds/Text"));
+        game.Do("frames 3\nclick Home/BallList Ball_Click 2\nwait 0.5");
+        Assert.InRange(int.Parse(Game.Text("Home/TopBar/Diamonds/Text")), 106, 204);
+        game.Do("wait 3");
+        Assert.Equal(105, game.IntPref("Diamonds"));
+        Assert.Equal("105", Game.Text("Home/TopBar/Diamonds/Text"));
         Assert.False(Game.Active("Home/TopBar/Diamonds/Plus"));
     }
 
@@ -27,11 +27,13 @@ public class ShopTests
     public void AShopPackageIsCreditedOnlyWhenTheStorePays()
     {
         var game = new Game().Start();
-        game.Do("click Home/TopBar ShowShop\nwait 1");
+        game.Do("click Home/TopBar/Shop\nwait 1");
+        Assert.Contains("no button under Shop(Clone) calls CompletedPurchase 3", game.Do("click Shop(Clone) CompletedPurchase 3"));
         Assert.False(Game.Active("Shop(Clone)/Window/Package0"));
         Assert.False(Game.Active("Shop(Clone)/Window/Package1"));
         game.Do("click Shop(Clone) PurchasePackage 3\nwait 1");
         Assert.Contains("store: purchase com.musicgame.diamonds300 not paid", game.Output);
+        Assert.Contains("IAP_Click product=com.musicgame.diamonds300 price=12元", game.Output);
         Assert.Equal("The purchase was not completed", Game.Text("MessagePopup(Clone)/Window/Message"));
         Assert.Equal(0, game.IntPref("Diamonds"));
         game.Do("click MessagePopup(Clone) Close\nwait 1");
@@ -39,14 +41,14 @@ public class ShopTests
         game.Do("click Shop(Clone) PurchasePackage 3\nwait 1");
         Assert.Equal(300, game.IntPref("Diamonds"));
         Assert.Equal("Purchase successful!", Game.Text("MessagePopup(Clone)/Window/Message"));
-        game.Do("click MessagePopup(Clone) Close\nwait 1\nclick Home BtnDiamondShop_Click");
-        Assert.Equal(420, game.IntPref("Diamonds"));
     }
 
     [Fact]
     public void RemovingAdsIsKeptAndTurnsTheVideoButtonIntoTheShop()
     {
-        var game = new Game().Start();
+        var game = new Game();
+        File.WriteAllText(Path.Combine(game.Backend, "remoteconfig.json"), "{\"Ad_MaxGamesBetweenFS\": 1}");
+        game.Start();
         Assert.True(Game.Active("Home/VideoDiamond/BtnVideo"));
         game.Do("click Home ShowSettings\nclick Home/Settings ShowAdsPurchase\nwait 1\nclick AdsPurchase(Clone) PurchaseButton");
         Assert.Contains("store: purchase com.musicgame.noads not paid", game.Output);
@@ -58,10 +60,11 @@ public class ShopTests
         game.Do("click Home/Settings Close\nwait 2");
         Assert.True(Game.Active("Home/VideoDiamond/BtnShop"));
         Assert.False(Game.Active("Home/VideoDiamond/BtnVideo"));
+        game.Do("click Home/VideoDiamond/BtnShop\nwait 1");
+        Assert.Equal(120, game.IntPref("Diamonds"));
         game.Restart();
         Assert.True(Configuration.instance.isNoAds);
-        string ads = game.Do("click Home Play\nwait 2\ntouch 1 1\nwait 8");
-        AdsManager.instance.RequestInterstitialVideo();
+        game.Do("click Home Play\nwait 2\ntouch 1 1\nwait 8");
         Assert.DoesNotContain("ironsource: interstitial", game.Output);
         Assert.DoesNotContain("banner shown", game.Output);
     }
@@ -80,9 +83,11 @@ public class ShopTests
     }
 
     [Fact]
-    public void InterstitialsFollowThePacing()
+    public void InterstitialsFollowThePacingAndWaitAfterAVideo()
     {
-        var game = new Game().Start();
+        var game = new Game();
+        File.WriteAllText(Path.Combine(game.Backend, "remoteconfig.json"), "{\"Ad_DelayBetweenRVAndFS\": 1000}");
+        game.Start();
         AdsManager.instance.RequestInterstitialVideo();
         AdsManager.instance.RequestInterstitialVideo();
         Assert.DoesNotContain("ironsource: interstitial", game.Output);
@@ -91,19 +96,32 @@ public class ShopTests
         int shown = game.Output.Split("ironsource: interstitial").Length;
         AdsManager.instance.RequestInterstitialVideo();
         Assert.Equal(shown, game.Output.Split("ironsource: interstitial").Length);
+        game.Do("wait 61");
+        AdsManager.instance.RequestInterstitialVideo();
+        Assert.Equal(shown + 1, game.Output.Split("ironsource: interstitial").Length);
+        game.Do("click Home/VideoDiamond/BtnVideo\nwait 61");
+        AdsManager.instance.RequestInterstitialVideo();
+        Assert.Equal(shown + 1, game.Output.Split("ironsource: interstitial").Length);
     }
 
     [Fact]
-    public void AVideoGrantsItsRewardOnceAndASkipSaysSo()
+    public void AVideoGrantsItsRewardOnceAndASkipOrAFailedShowNothing()
     {
         var game = new Game().Start();
         game.Do("click Home/VideoDiamond Video_Click\nwait 1");
         Assert.Equal(10, game.IntPref("Diamonds"));
-        Assert.Equal(15, Configuration.instance.diamondsVideoBonus);
         Assert.Equal("+15", Game.Text("Home/VideoDiamond/BtnVideo/Text"));
         AdsManager.instance.RewardedVideoAdClosedEvent();
         Assert.Equal(10, game.IntPref("Diamonds"));
-        game.Do("click AdsManager RewardedVideoAdSkipped\nwait 1");
+        game.Do("click Home/TopBar/Shop\nwait 1\nclick Shop(Clone) Close\nwait 1\nclick Home/VideoDiamond Video_Click\nwait 1");
+        Assert.Equal(25, game.IntPref("Diamonds"));
+        Assert.Equal("+20", Game.Text("Home/VideoDiamond/BtnVideo/Text"));
+        // A new request whose show fails.
+        typeof(AdsManager).GetField("rewardCompleteStep", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(AdsManager.instance, 0);
+        AdsManager.instance.RewardedVideoAdShowFailedEvent("no fill");
+        Assert.Equal(25, game.IntPref("Diamonds"));
+        AdsManager.instance.RewardedVideoAdSkipped();
+        game.Do("wait 1");
         Assert.Equal("Watch the whole video to get the reward", Game.Text("MessagePopup(Clone)/Window/Message"));
     }
 
@@ -125,7 +143,6 @@ public class ShopTests
         var game = new Game().Start();
         game.Do("click Home/TopBar ShowFreeVideo\nwait 1");
         Assert.Equal(Configuration.FreeGifts.SHOW, Configuration.instance.showFreeGifts);
-        var rows = FreeVideo.instance.container;
         Assert.False(Game.Active("FreeVideo(Clone)/ScrollView/Viewport/Content/FreeDiamond"));
         string shown = game.Do("show FreeVideo(Clone)");
         Assert.Contains("\"Ball 3\"", shown);

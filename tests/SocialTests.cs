@@ -10,11 +10,9 @@ public class SocialTests
 {
     const string Me = "{\"id\":\"u9\",\"name\":\"Me\",\"picture\":\"file:///me.png\",\"friends\":[{\"id\":\"p1\"},{\"id\":\"p3\"}]}";
 
-    static Game WithFacebook(Dictionary<string, string> prefs = null, string user = Me, string addToBoard = "")
+    static Game WithFacebook(Dictionary<string, string> prefs = null, string user = Me)
     {
         var game = new Game(prefs);
-        string db = Path.Combine(game.Backend, "database.json");
-        File.WriteAllText(db, File.ReadAllText(db).Replace("\"p4\": 120", "\"p4\": 120" + addToBoard));
         File.WriteAllText(Path.Combine(game.Backend, "me.png"), "png");
         File.WriteAllText(Path.Combine(game.Backend, "facebook.json"),
             user.Replace("file:///me.png", new Uri(Path.Combine(game.Backend, "me.png")).AbsoluteUri));
@@ -100,17 +98,19 @@ public class SocialTests
     }
 
     [Fact]
-    public void TheFirstSignInPaysAndRanksTheUserAmongFriends()
+    public void TheFirstSignInFromTheAchievementsPaysAndRanksTheUserAmongFriends()
     {
-        var game = WithFacebook(new Dictionary<string, string> { ["bestscoresong2.mp3"] = "10" });
-        game.Do("click Home/SongList/ScrollView/Viewport/Content/Menu/TopBar/Profile FacebookLogin_Click\nwait 1");
+        var game = WithFacebook(new Dictionary<string, string> { ["bestscoresong1.mp3"] = "500", ["bestscoresong2.mp3"] = "10" });
+        game.Do("click Home ShowAchievement\nwait 1");
+        game.Click(Achievements.instance.container.GetComponentsInRows().First(r => r.obj.type == AchievementType.LOGIN_1ST).gameObject, "Claim");
+        game.Do("wait 1\nclick Home ShowHome_Click\nwait 1");
         Assert.Equal("u9", CoreUser.instance.user.auId);
         Assert.Equal(1, game.IntPref("bonus_fb_login"));
         Assert.Equal((int)AchievementStatus.RECEIVED, game.IntPref("achie_LOGIN_1ST"));
         Assert.Equal(20, game.IntPref("Diamonds"));
         Assert.True(CoreUser.instance.loadedFriend);
         Assert.Equal("me.png", Game.Find<UnityEngine.UI.Image>("Home/SongList/ScrollView/Viewport/Content/Menu/TopBar/Profile/Avatar")?.sprite?.name ?? "missing");
-        Assert.Equal("3", Game.Text("Home/SongList/ScrollView/Viewport/Content/Menu/TopBar/Profile/Rank"));
+        Assert.Equal("2", Game.Text("Home/SongList/ScrollView/Viewport/Content/Menu/TopBar/Profile/Rank"));
         Assert.Equal("2", Game.Row("song2.mp3").transform.Find("Rank/Text").GetComponent<UnityEngine.UI.Text>().text);
         var friends = CoreUser.instance.GetFriendList("song2");
         Assert.Equal(new[] { "p1", "u9", "p3" }, friends.Select(f => f.auId));
@@ -137,27 +137,32 @@ public class SocialTests
     public void SignedInTheBoardsShowFriendsAndTheRowsAroundThePlayer()
     {
         var game = WithFacebook(new Dictionary<string, string> { ["bestscoresong1.mp3"] = "450" });
-        game.Do("click Home/SongList/ScrollView/Viewport/Content/Menu/TopBar/Profile FacebookLogin_Click\nwait 1");
+        game.Do("click Home/SongList/ScrollView/Viewport/Content/Menu/TopBar/Profile\nwait 1");
         game.Do("click Home ShowLeaderBoard\nwait 1");
         string friends = game.Do("show LeaderBoard(Clone)/ScrollView");
         Assert.Equal(999, BoardManager.maximumRankLoaded);
         Assert.Contains("[bg_me]", friends);
         Assert.True(friends.IndexOf("\"Lan\"") < friends.IndexOf("\"Me\"") && friends.IndexOf("\"Me\"") < friends.IndexOf("\"Anna\""));
         game.Do("click LeaderBoard(Clone) ShowGlobalBoard\nwait 1");
-        string global = game.Do("show LeaderBoard(Clone)");
-        Assert.Contains("\"Tom\"", global);
-        Assert.Contains("Me", global);
-        Assert.Contains("\"Score: 450\"", game.Do("show LeaderBoard(Clone)/Me"));
-        Assert.Contains("Rank \"2\"", game.Do("show LeaderBoard(Clone)/Me"));
+        string global = game.Do("show LeaderBoard(Clone)/ScrollView");
+        var order = new[] { "Lan", "Minh", "Me", "Anna", "Tom" }.Select(name => global.IndexOf("\"" + name + "\"")).ToList();
+        Assert.Equal(order.OrderBy(i => i), order);
+        string me = global.Split("[bg_me]")[1].Split("Item(Clone)")[0];
+        Assert.Contains("\"Score: 450\"", me);
+        Assert.Contains("[total_rank3]", me);
+        Assert.False(Game.Active("LeaderBoard(Clone)/Me"));
         Assert.Equal(0, game.IntPref("istop1"));
+        game.Do("click LeaderBoard(Clone) Close\nwait 1");
+        game.Click(Game.Row("song1.mp3"), "ShowBoard");
+        game.Do("wait 1\nclick LeaderBoard(Clone) ShowGlobalBoard\nwait 1");
+        Assert.Equal(1, game.IntPref("istop1"));
     }
 
     [Fact]
     public void BeingFirstOnTheGlobalBoardUnlocksTheHighestScore()
     {
-        var game = WithFacebook(new Dictionary<string, string> { ["bestscoresong1.mp3"] = "1000" },
-            Me.Replace("u9", "p5"), ", \"p5\": 1000");
-        game.Do("click Home/SongList/ScrollView/Viewport/Content/Menu/TopBar/Profile FacebookLogin_Click\nwait 1");
+        var game = WithFacebook(new Dictionary<string, string> { ["bestscoresong1.mp3"] = "1000" });
+        game.Do("click Home/SongList/ScrollView/Viewport/Content/Menu/TopBar/Profile\nwait 1");
         game.Do("click Home ShowLeaderBoard\nwait 1\nclick LeaderBoard(Clone) ShowGlobalBoard\nwait 1");
         Assert.Equal(1, game.IntPref("istop1"));
         Assert.Equal(AchievementStatus.UNLOCK, AchievementObj.GetByType(AchievementType.HIGHEST_SCORE).status);

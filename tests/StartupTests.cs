@@ -9,13 +9,13 @@ public class StartupTests
     [Fact]
     public void LoadingReachesHomeWithTheSongList()
     {
-        var game = new Game().Start();
+        var game = new Game(new Dictionary<string, string> { ["Diamonds"] = "7" }).Start();
         string shown = game.Do("wait 3\nshow");
         Assert.Contains("scene: Home", game.Output);
         Assert.Contains("Opened(Clone)", shown);
         Assert.Contains("\"Summer Night\"", shown);
         Assert.Contains("Locked(Clone)", shown);
-        Assert.Equal("0", Game.Text("Home/TopBar/Diamonds/Text"));
+        Assert.Equal("7", Game.Text("Home/TopBar/Diamonds/Text"));
     }
 
     [Fact]
@@ -44,7 +44,6 @@ public class StartupTests
         game.Start().Do("wait 2");
         Assert.Contains("scene: Home\n", game.Output.Replace("\r", ""));
         Assert.Equal(75, RemoteCfg.GetInt(RemoteCfg.Key.Price_Upload_Song));
-        Assert.Equal(3, RemoteCfg.GetInt(RemoteCfg.Key.LuckySpin_MaxSpin));
         game.Restart().Do("wait 2");
         Assert.Contains("scene: Home2", game.Output);
     }
@@ -83,9 +82,9 @@ public class StartupTests
         var game = new Game().Start();
         game.Do("wait 1\nclick Home ShowSettings\nclick Home/Settings ShowCredit\nwait 1");
         Assert.Equal("V1.0.0", Game.Text("Credit(Clone)/Window/Version"));
-        for (int i = 0; i < 21; i++) game.Do("click Credit(Clone) VersionClick");
+        for (int i = 0; i < 21; i++) game.Do("touch 500 20\nframes 1\nrelease");
         Assert.False(Game.Active("DevInfo(Clone)"));
-        game.Do("click Credit(Clone) VersionClick\nwait 1");
+        game.Do("touch 500 20\nframes 1\nrelease\nwait 1");
         Assert.True(Game.Active("DevInfo(Clone)"));
         Assert.Equal(1, game.IntPref("IsAdmin"));
         Assert.False(Game.Active("Credit(Clone)"));

@@ -1,9 +1,12 @@
 // Stand-in for Firebase Realtime Database: an in-memory JSON tree loaded from backend/database.json;
-// the queries (OrderByValue, StartAt, EndAt, LimitToFirst, LimitToLast) are computed on it.
+// the queries (OrderByValue, StartAt, EndAt, LimitToFirst, LimitToLast) are computed on it, and
+// SetValueAsync writes into the tree for the rest of the run (the file stays as given).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 
 namespace Firebase.Database
@@ -11,21 +14,21 @@ namespace Firebase.Database
     public class FirebaseDatabase
     {
         static FirebaseDatabase instance;
-        readonly JsonElement root;
-        FirebaseDatabase(string json) { root = JsonDocument.Parse(json ?? "{}").RootElement.Clone(); }
+        readonly JsonObject root;
+        FirebaseDatabase(string json) { root = JsonNode.Parse(json ?? "{}").AsObject(); }
         public static FirebaseDatabase DefaultInstance => instance ??= new FirebaseDatabase(StandIn.Backend.Read("database.json"));
-        public DatabaseReference RootReference => new DatabaseReference(root, null);
+        public DatabaseReference RootReference => new DatabaseReference(root, new string[0]);
     }
 
     public class Query
     {
-        protected readonly JsonElement? node;
-        protected readonly string key;
+        protected readonly JsonObject root;
+        protected readonly string[] path;
         bool byValue;
         double? start, end;
         int first = -1, last = -1;
-        internal Query(JsonElement? node, string key) { this.node = node; this.key = key; }
-        internal JsonElement? Node => node;
+        internal Query(JsonObject root, string[] path) { this.root = root; this.path = path; }
+        internal JsonNode Node => path.Aggregate((JsonNode)root, (n, part) => n is JsonObject o && o.TryGetPropertyValue(part, out var c) ? c : null);
         Query With(Action<Query> change)
         {
             var q = (Query)MemberwiseClone();
@@ -40,11 +43,12 @@ namespace Firebase.Database
 
         public Task<DataSnapshot> GetValueAsync()
         {
-            if (node == null || node.Value.ValueKind != JsonValueKind.Object) return Task.FromResult(new DataSnapshot(key, node));
-            var children = node.Value.EnumerateObject().Select(p => (p.Name, (JsonElement?)p.Value));
+            string key = path.LastOrDefault();
+            if (!(Node is JsonObject node)) return Task.FromResult(new DataSnapshot(key, Node));
+            var children = node.Select(p => (p.Key, p.Value));
             children = byValue
-                ? children.OrderBy(c => Number(c.Item2)).ThenBy(c => c.Name, StringComparer.Ordinal)
-                : children.OrderBy(c => c.Name, StringComparer.Ordinal);
+                ? children.OrderBy(c => Number(c.Item2)).ThenBy(c => c.Key, StringComparer.Ordinal)
+                : children.OrderBy(c => c.Key, StringComparer.Ordinal);
             if (start != null) children = children.Where(c => Number(c.Item2) >= start);
             if (end != null) children = children.Where(c => Number(c.Item2) <= end);
             var list = children.ToList();
@@ -53,47 +57,59 @@ namespace Firebase.Database
             return Task.FromResult(new DataSnapshot(key, node, list));
         }
 
-        static double Number(JsonElement? e) => e?.ValueKind == JsonValueKind.Number ? e.Value.GetDouble() : double.MinValue;
+        internal static double Number(JsonNode n) =>
+            n is JsonValue v && v.GetValueKind() == JsonValueKind.Number ? double.Parse(v.ToJsonString(), CultureInfo.InvariantCulture) : double.MinValue;
     }
 
     public class DatabaseReference : Query
     {
-        internal DatabaseReference(JsonElement? node, string key) : base(node, key) { }
-        public DatabaseReference Child(string path)
+        internal DatabaseReference(JsonObject root, string[] path) : base(root, path) { }
+        public DatabaseReference Child(string childPath) => new DatabaseReference(root, path.Concat(childPath.Split('/')).ToArray());
+
+        /// <summary>Writes the value (a number, text or dictionary) here, making the parents that are missing.</summary>
+        public Task SetValueAsync(object value)
         {
-            JsonElement? n = node;
-            foreach (var part in path.Split('/'))
-                n = n?.ValueKind == JsonValueKind.Object && n.Value.TryGetProperty(part, out var c) ? c : (JsonElement?)null;
-            return new DatabaseReference(n, path.Split('/').Last());
+            JsonObject parent = root;
+            foreach (var part in path.Take(path.Length - 1))
+            {
+                if (!(parent[part] is JsonObject o)) parent[part] = o = new JsonObject();
+                parent = o;
+            }
+            parent[path.Last()] = JsonSerializer.SerializeToNode(value);
+            return Task.CompletedTask;
         }
     }
 
     public class DataSnapshot
     {
-        readonly JsonElement? node;
-        readonly List<(string, JsonElement?)> children;
-        internal DataSnapshot(string key, JsonElement? node, List<(string, JsonElement?)> children = null)
+        readonly JsonNode node;
+        readonly List<(string, JsonNode)> children;
+        internal DataSnapshot(string key, JsonNode node, List<(string, JsonNode)> children = null)
         {
             Key = key;
             this.node = node;
-            this.children = children ?? (node?.ValueKind == JsonValueKind.Object
-                ? node.Value.EnumerateObject().Select(p => (p.Name, (JsonElement?)p.Value)).OrderBy(c => c.Name, StringComparer.Ordinal).ToList()
-                : new List<(string, JsonElement?)>());
+            this.children = children ?? (node is JsonObject o
+                ? o.Select(p => (p.Key, p.Value)).OrderBy(c => c.Key, StringComparer.Ordinal).ToList()
+                : new List<(string, JsonNode)>());
         }
         public string Key { get; }
         public bool Exists => node != null;
         public long ChildrenCount => children.Count;
         public IEnumerable<DataSnapshot> Children => children.Select(c => new DataSnapshot(c.Item1, c.Item2));
-        public DataSnapshot Child(string path) => new DataSnapshot(path, new DatabaseReference(node, Key).Child(path).Node);
-        public object Value => node == null ? null : ToValue(node.Value);
+        public DataSnapshot Child(string path) => new DataSnapshot(path, path.Split('/').Aggregate(node, (n, part) => (n as JsonObject)?[part]));
+        public object Value => ToValue(node);
 
-        static object ToValue(JsonElement e) => e.ValueKind switch
+        static object ToValue(JsonNode n) => n switch
         {
-            JsonValueKind.Number => e.TryGetInt64(out var l) ? l : (object)e.GetDouble(),
-            JsonValueKind.String => e.GetString(),
-            JsonValueKind.True => true,
-            JsonValueKind.False => false,
-            JsonValueKind.Object => e.EnumerateObject().ToDictionary(p => p.Name, p => ToValue(p.Value)),
+            JsonObject o => o.ToDictionary(p => p.Key, p => ToValue(p.Value)),
+            JsonValue v => v.GetValueKind() switch
+            {
+                JsonValueKind.Number => long.TryParse(v.ToJsonString(), out var l) ? l : (object)Query.Number(v),
+                JsonValueKind.String => v.GetValue<string>(),
+                JsonValueKind.True => true,
+                JsonValueKind.False => false,
+                _ => null,
+            },
             _ => null,
         };
     }

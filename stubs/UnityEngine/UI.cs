@@ -2,6 +2,7 @@
 // over game or real time; WWW reads file:// and http:// addresses for real.
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -86,6 +87,28 @@ namespace UnityEngine.UI
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
         public bool interactable = true;
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
+        /// <summary>The call the editor wires: a method name and its int or string argument.</summary>
+        public string call, argument;
+
+        /// <summary>A finger's press: the listeners the scripts add, then the wired call on the
+        /// nearest component, from the button up through its parents, that has the method.</summary>
+        public void Press()
+        {
+            if (!interactable) return;
+            onClick.Invoke();
+            if (call == null) return;
+            for (var t = transform; t != null; t = t.parent)
+                foreach (var c in t.gameObject.comps.ToList())
+                {
+                    var m = Engine.FindMethod(c.GetType(), call, argument == null ? 0 : 1, true);
+                    if (m == null) continue;
+                    var args = argument == null ? new object[0]
+                        : new object[] { m.GetParameters()[0].ParameterType == typeof(int) ? int.Parse(argument) : argument };
+                    try { m.Invoke(c, args); }
+                    catch (System.Reflection.TargetInvocationException ex) { Engine.LogException(ex.InnerException); }
+                    return;
+                }
+        }
     }
 
     public class ScrollRect : MonoBehaviour
