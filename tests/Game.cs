@@ -53,7 +53,7 @@ public class Game
         return output.ToString().Substring(from);
     }
 
-    /// <summary>Clicks a method of an object, as the player's `click #id METHOD [ARG]`.</summary>
+    /// <summary>Presses the button at or under the object whose wired call is method, as the player's `click #id METHOD [ARG]`.</summary>
     public string Click(GameObject target, string method, object arg = null) =>
         Do("click #" + target.GetInstanceID() + " " + method + (arg == null ? "" : " " + arg));
 

@@ -159,11 +159,13 @@ public class SocialTests
     }
 
     [Fact]
-    public void BeingFirstOnTheGlobalBoardUnlocksTheHighestScore()
+    public void ANewBestReachesTheBoardAndBeingFirstUnlocksTheHighestScore()
     {
-        var game = WithFacebook(new Dictionary<string, string> { ["bestscoresong1.mp3"] = "1000" });
+        var game = WithFacebook(new Dictionary<string, string> { ["bestscoresong1.mp3"] = "1000", ["CurrentSong"] = "song2.mp3" });
         game.Do("click Home/SongList/ScrollView/Viewport/Content/Menu/TopBar/Profile\nwait 1");
+        game.Do("click Home Play\nwait 2\ntouch 1 1\nwait 8\nrelease\nclick UICanvas/GameOver Home_Click\nwait 2");
         game.Do("click Home ShowLeaderBoard\nwait 1\nclick LeaderBoard(Clone) ShowGlobalBoard\nwait 1");
+        Assert.Contains("\"Score: 1012\"", game.Do("show LeaderBoard(Clone)/ScrollView").Split("[bg_me]")[1]);
         Assert.Equal(1, game.IntPref("istop1"));
         Assert.Equal(AchievementStatus.UNLOCK, AchievementObj.GetByType(AchievementType.HIGHEST_SCORE).status);
     }
