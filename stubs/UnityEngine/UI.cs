@@ -72,7 +72,8 @@ namespace UnityEngine.UI
 
     public class Text : Graphic
     {
-        public string text = "";
+        [SerializeField] string m_Text = "";
+        public string text { get => m_Text; set => m_Text = value ?? ""; }
         public VerticalWrapMode verticalOverflow;
     }
 
