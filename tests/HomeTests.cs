@@ -20,6 +20,13 @@ public class HomeTests
         Assert.Equal(-1, DailyGift.GetActiveDay());
         game.Do("click Home ShowDailyGift\nwait 1");
         Assert.Equal("Come back tomorrow!", Game.Text("DailyGift(Clone)/Window/Day"));
+        game.Do("click DailyGift(Clone) Close\nwait 1");
+        PlayerPrefs.SetString("DailyGiftDate", DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd"));
+        game.Do("click Home ShowDailyGift\nwait 1");
+        Assert.Equal("Day 2", Game.Text("DailyGift(Clone)/Window/Day"));
+        Assert.Equal("+20", Game.Text("DailyGift(Clone)/Window/Diamonds"));
+        game.Do("click DailyGift(Clone) Claim\nwait 2");
+        Assert.Equal(30, game.IntPref("Diamonds"));
         game.Do("click Home ShowBallList");
         Assert.True(Game.Active("Home/BallList"));
         Assert.False(Game.Active("Home/SongList"));
