@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Firebase.Database;
+using Firebase.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -254,7 +255,8 @@ public class BoardManager : PopupUI {
 		if (isGlobal) {
 			if (this.isLoadingGlobal || FirebaseSDK.instance.db == null) {
 				this.loading.SetActive(true);
-			} else if (this.globalList == null) {
+			} else if (this.globalList == null || this.globalList.Count == 0) {
+				// An empty list is what a failed query or an empty board left: it is asked again.
 				AnalyticHelper.Rank_View(FIRE_EVENT.Global_Rank_View, this.boardID);
 				this.globalList = new List<UserEntry>();
 				this.loading.SetActive(true);
@@ -264,9 +266,9 @@ public class BoardManager : PopupUI {
 					// ascending, so the count gives myRank. Only the top limit*2 (20) are kept,
 					// with rank = count + 1 - position. For example, 30 results keep positions
 					// 11–30 as ranks 20 down to 1.
-					FirebaseSDK.instance.db.Child("LeaderBoards").Child(this.boardID).OrderByValue().StartAt((double)this.myScore).LimitToFirst(BoardManager.maximumRankLoaded).GetValueAsync().ContinueWith(delegate(Task<DataSnapshot> task) {
+					FirebaseSDK.instance.db.Child("LeaderBoards").Child(this.boardID).OrderByValue().StartAt((double)this.myScore).LimitToFirst(BoardManager.maximumRankLoaded).GetValueAsync().ContinueWithOnMainThread(delegate(Task<DataSnapshot> task) {
 						if (task == null || task.IsFaulted || task.IsCanceled) {
-							this.HandleError((task != null) ? task.Exception.ToString() : "Task is null");
+							this.HandleError((task != null) ? task.Exception?.ToString() : "Task is null");
 						} else if (task.IsCompleted && task.Result != null && task.Result.ChildrenCount > 0L) {
 							this.myRank = task.Result.ChildrenCount;
 							long num = 0L;
@@ -282,9 +284,9 @@ public class BoardManager : PopupUI {
 							// below myScore (endAt myScore-1), counting the ranks downward.
 							if ((long)this.globalList.Count < (long)(this.limit * 2)) {
 								long rank = (long)this.globalList.Count;
-								FirebaseSDK.instance.db.Child("LeaderBoards").Child(this.boardID).OrderByValue().EndAt((double)(this.myScore - 1)).LimitToLast(this.limit * 2 - this.globalList.Count).GetValueAsync().ContinueWith(delegate(Task<DataSnapshot> task2) {
+								FirebaseSDK.instance.db.Child("LeaderBoards").Child(this.boardID).OrderByValue().EndAt((double)(this.myScore - 1)).LimitToLast(this.limit * 2 - this.globalList.Count).GetValueAsync().ContinueWithOnMainThread(delegate(Task<DataSnapshot> task2) {
 									if (task2 == null || task2.IsFaulted || task2.IsCanceled) {
-										this.HandleError((task2 != null) ? task2.Exception.ToString() : "Task is null");
+										this.HandleError((task2 != null) ? task2.Exception?.ToString() : "Task is null");
 									} else if (task2.IsCompleted && task2.Result != null && task2.Result.ChildrenCount > 0L) {
 										rank += task2.Result.ChildrenCount;
 										foreach (DataSnapshot dataSnapshot2 in task2.Result.Children) {
@@ -308,9 +310,9 @@ public class BoardManager : PopupUI {
 					Debug.Log("Load public leaderboard");
 					// The signed-out path takes the top entries by score. The snapshot is
 					// ascending, so ranks count down from ChildrenCount to 1.
-					FirebaseSDK.instance.db.Child("LeaderBoards").Child(this.boardID).OrderByValue().LimitToLast(BoardManager.maximumRankLoaded).GetValueAsync().ContinueWith(delegate(Task<DataSnapshot> task) {
+					FirebaseSDK.instance.db.Child("LeaderBoards").Child(this.boardID).OrderByValue().LimitToLast(BoardManager.maximumRankLoaded).GetValueAsync().ContinueWithOnMainThread(delegate(Task<DataSnapshot> task) {
 						if (task == null || task.IsFaulted || task.IsCanceled) {
-							this.HandleError((task != null) ? task.Exception.ToString() : "Task is null");
+							this.HandleError((task != null) ? task.Exception?.ToString() : "Task is null");
 						} else if (task.IsCompleted && task.Result != null && task.Result.ChildrenCount > 0L) {
 							long rank = task.Result.ChildrenCount;
 							foreach (DataSnapshot dataSnapshot in task.Result.Children) {
@@ -357,9 +359,9 @@ public class BoardManager : PopupUI {
 	private void UpdateEntries() {
 		int itemDone = 0;
 		foreach (UserEntry entry in this.globalList) {
-			FirebaseSDK.instance.db.Child("Users").Child(entry.auId).GetValueAsync().ContinueWith(delegate(Task<DataSnapshot> task) {
+			FirebaseSDK.instance.db.Child("Users").Child(entry.auId).GetValueAsync().ContinueWithOnMainThread(delegate(Task<DataSnapshot> task) {
 				if (task == null || task.IsFaulted || task.IsCanceled) {
-					this.HandleError((task != null) ? task.Exception.ToString() : "Task is null");
+					this.HandleError((task != null) ? task.Exception?.ToString() : "Task is null");
 				} else if (task.IsCompleted && task.Result != null) {
 					int num = entry.scores[this.boardID];
 					entry.Bind(task.Result);
@@ -382,13 +384,15 @@ public class BoardManager : PopupUI {
 	}
 
 	/// <summary>
-	/// A friend reload also drops the global cache and refreshes myScore, so the global query runs
-	/// again using the new best score.
+	/// A friend reload also drops the global cache, unless a global query is still filling it, and
+	/// refreshes myScore, so the global query runs again using the new best score.
 	/// </summary>
 	private void FriendLoaded() {
 		this.isLoadingFriend = false;
 		this.friendList = CoreUser.instance.GetFriendList(this.boardID);
-		this.globalList = null;
+		if (!this.isLoadingGlobal) {
+			this.globalList = null;
+		}
 		this.myScore = CoreData.GetBestScore(Util.BoardToSongId(this.boardID));
 		if (base.gameObject != null && base.gameObject.activeSelf) {
 			this.ShowFriendsBoard();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
+using Firebase.Extensions;
 using UnityEngine;
 
 /// <summary>
@@ -109,7 +110,7 @@ public class CoreUser : MonoBehaviour {
             FriendsLoaded(entries);
         }
         foreach (UserEntry entry in entries) {
-            FirebaseSDK.instance.db.Child("Users").Child(entry.auId).GetValueAsync().ContinueWith(task => {
+            FirebaseSDK.instance.db.Child("Users").Child(entry.auId).GetValueAsync().ContinueWithOnMainThread(task => {
                 if (!task.IsFaulted && !task.IsCanceled && task.Result.Exists) {
                     entry.Bind(task.Result);
                 }

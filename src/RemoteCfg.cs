@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using Firebase.Extensions;
 using Firebase.RemoteConfig;
 using UnityEngine;
 
@@ -88,7 +89,7 @@ public class RemoteCfg : MonoBehaviour {
     }
 
     private void Start() {
-        FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero).ContinueWith(task => {
+        FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero).ContinueWithOnMainThread(task => {
             if (task.IsFaulted || task.IsCanceled) {
                 Debug.Log("Remote config not fetched, defaults apply");
             } else {

@@ -136,7 +136,7 @@ public class SocialTests
     [Fact]
     public void SignedInTheBoardsShowFriendsAndTheRowsAroundThePlayer()
     {
-        var game = WithFacebook(new Dictionary<string, string> { ["bestscoresong1.mp3"] = "450" });
+        var game = WithFacebook(new Dictionary<string, string> { ["bestscoresong1.mp3"] = "450", ["song8.mp3"] = "OPEN" });
         game.Do("click Home/SongList/ScrollView/Viewport/Content/Menu/TopBar/Profile\nwait 1");
         game.Do("click Home ShowLeaderBoard\nwait 1");
         string friends = game.Do("show LeaderBoard(Clone)/ScrollView");
@@ -156,6 +156,16 @@ public class SocialTests
         game.Click(Game.Row("song1.mp3"), "ShowBoard");
         game.Do("wait 1\nclick LeaderBoard(Clone) ShowGlobalBoard\nwait 1");
         Assert.Equal(1, game.IntPref("istop1"));
+        // The global tab asked for before the friends have loaded; then a board that had no rows.
+        game.Do("click LeaderBoard(Clone) Close\nwait 1\nclick Home ShowLeaderBoard\nframes 1\nclick LeaderBoard(Clone) ShowGlobalBoard\nwait 1");
+        game.Do("click LeaderBoard(Clone) ShowFriendsBoard\nclick LeaderBoard(Clone) ShowGlobalBoard\nwait 1");
+        Assert.Contains("\"Tom\"", game.Do("show LeaderBoard(Clone)/ScrollView"));
+        game.Do("click LeaderBoard(Clone) Close\nwait 1");
+        game.Click(Game.Row("song8.mp3"), "ShowBoard");
+        game.Do("wait 1\nclick LeaderBoard(Clone) ShowGlobalBoard\nwait 1");
+        FirebaseSDK.instance.db.Child("LeaderBoards/song8/p2").SetValueAsync(5);
+        game.Do("click LeaderBoard(Clone) ShowFriendsBoard\nclick LeaderBoard(Clone) ShowGlobalBoard\nwait 1");
+        Assert.Contains("\"Minh\"", game.Do("show LeaderBoard(Clone)/ScrollView"));
     }
 
     [Fact]

@@ -1,11 +1,14 @@
 // Stand-in for Unity's engine core (UnityEngine): Unity's null, game objects and components, the
 // MonoBehaviour life cycle, Instantiate, coroutines, scenes and the frame loop. No renderer.
+// As in Unity, a plain task continuation runs on the thread pool, and objects refuse calls from
+// any thread but the main one.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine.SceneManagement;
 
@@ -28,7 +31,7 @@ namespace UnityEngine
         public override string ToString() => name;
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent);
-        public static void Destroy(Object obj, float t = 0) { if (obj) Engine.destroyQueue.Add(obj); }
+        public static void Destroy(Object obj, float t = 0) { Engine.MainThreadOnly("Destroy"); if (obj) Engine.destroyQueue.Add(obj); }
         public static void DontDestroyOnLoad(Object obj) => (obj as GameObject ?? ((Component)obj).gameObject).transform.root.gameObject.keep = true;
     }
 
@@ -48,6 +51,7 @@ namespace UnityEngine
         public bool activeInHierarchy => !destroyed && self && (transform.parentT == null ? !asset : transform.parentT.gameObject.activeInHierarchy);
         public void SetActive(bool value)
         {
+            Engine.MainThreadOnly("SetActive");
             if (self == value) return;
             self = value;
             Engine.Refresh(this);
@@ -219,14 +223,22 @@ namespace UnityEngine
         internal static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static int building;
         static MainScheduler scheduler;
+        static Thread mainThread;
 
-        /// <summary>Runs a command's work on the "main thread": task continuations come back to it.</summary>
+        /// <summary>The main thread's queue, run at the start of each frame (Firebase's ContinueWithOnMainThread).</summary>
+        internal static MainScheduler MainThreadScheduler => scheduler ??= new MainScheduler();
+
+        internal static void MainThreadOnly(string call)
+        {
+            if (mainThread != null && Thread.CurrentThread != mainThread)
+                throw new InvalidOperationException(call + " can only be called from the main thread.");
+        }
+
+        /// <summary>Runs a command's work on the main thread, the one that started the engine.</summary>
         public static void Run(Action action)
         {
-            scheduler ??= new MainScheduler();
-            var task = new Task(action);
-            task.RunSynchronously(scheduler);
-            if (task.IsFaulted) throw task.Exception.InnerException;
+            mainThread ??= Thread.CurrentThread;
+            action();
             FlushDestroy();
         }
 
@@ -234,7 +246,7 @@ namespace UnityEngine
         public static void Step() => Run(() =>
         {
             Time.NextFrame();
-            scheduler.Pump();
+            MainThreadScheduler.Pump();
             var load = loads.FirstOrDefault();
             if (load != null && load.allowSceneActivation) { loads.Remove(load); LoadNow(load.scene); load.isDone = true; }
             while (pendingStart.Count > 0)
@@ -432,6 +444,7 @@ namespace UnityEngine
 
         internal static Object Clone(Object original, Transform parent)
         {
+            MainThreadOnly("Instantiate");
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             var src = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
@@ -522,7 +535,7 @@ namespace UnityEngine
                     f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType, true));
         }
 
-        sealed class MainScheduler : TaskScheduler
+        internal sealed class MainScheduler : TaskScheduler
         {
             readonly Queue<Task> queue = new Queue<Task>();
             protected override void QueueTask(Task task) { lock (queue) queue.Enqueue(task); }

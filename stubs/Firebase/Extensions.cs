@@ -1,0 +1,17 @@
+// Stand-in for Firebase's task extensions (Firebase.Extensions): the continuation runs on the main
+// thread, at the start of the next frame.
+using System;
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace Firebase.Extensions
+{
+    public static class TaskExtension
+    {
+        public static Task ContinueWithOnMainThread(this Task task, Action<Task> continuation) =>
+            task.ContinueWith(continuation, Engine.MainThreadScheduler);
+
+        public static Task ContinueWithOnMainThread<T>(this Task<T> task, Action<Task<T>> continuation) =>
+            task.ContinueWith(continuation, Engine.MainThreadScheduler);
+    }
+}
