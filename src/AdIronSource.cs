@@ -64,8 +64,7 @@ public class AdIronSource : AdNetwork
 
 		IronSourceConfig.Instance.setClientSideCallbacks(true);
 		IronSource.Agent.validateIntegration();
-		// Only the Android key is passed here, on every platform.
-		IronSource.Agent.init(androidAppKey, IronSourceAdUnits.REWARDED_VIDEO, IronSourceAdUnits.INTERSTITIAL, IronSourceAdUnits.BANNER);
+		IronSource.Agent.init(Application.platform == RuntimePlatform.IPhonePlayer ? iosAppKey : androidAppKey, IronSourceAdUnits.REWARDED_VIDEO, IronSourceAdUnits.INTERSTITIAL, IronSourceAdUnits.BANNER);
 
 		IronSourceEvents.onInterstitialAdReadyEvent += InterstitialAdReadyEvent;
 		IronSourceEvents.onInterstitialAdLoadFailedEvent += InterstitialAdLoadFailedEvent;

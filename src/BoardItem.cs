@@ -73,13 +73,13 @@ public partial class BoardItem : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The pinned "me" row shows "--" when there is no positive score, and "999+" (or "20+") when
+	/// The pinned "me" row shows "--" when there is no positive score, else "999+" (or "20+") when
 	/// the rank equals the load cap.
 	/// </summary>
 	public void SetupMe(long rank, int score, string url) {
 		this.scoreText.text = LocalizationManager.instance.GetLocalizedValue("SCORE_X").Replace("{0}", (score <= 0) ? "--" : score.ToString());
 		this.rankText.text = ((score <= 0) ? "--" : rank.ToString());
-		if (rank == (long)BoardManager.maximumRankLoaded) {
+		if (score > 0 && rank == (long)BoardManager.maximumRankLoaded) {
 			this.rankText.text = BoardManager.maximumRankLoaded.ToString() + "+";
 		}
 		if (url != null && base.gameObject.activeSelf) {

@@ -116,12 +116,20 @@ public class LocalizationManager : MonoBehaviour {
                 }
             }
 
-            // An unknown language falls back to English. supportedList skips blank names, so this
-            // index matches a grid row only while no blank name comes before the language.
+            // An unknown language falls back to English. supportedList skips blank names, so the
+            // language's own grid row is looked up by its name.
             indexCode = supportedList.IndexOf(langID);
             if (indexCode < 0)
             {
                 indexCode = supportedList.IndexOf(defaultLanguage);
+            }
+            string language = indexCode >= 0 ? supportedList[indexCode] : null;
+            for (int j = 0; language != null && j < result.GetUpperBound(0); j++)
+            {
+                if (result[j, 0].Trim() == language)
+                {
+                    indexCode = j;
+                }
             }
 
             if (indexName >= 0 && indexCode >= 0)

@@ -59,6 +59,11 @@ public class PopupUI : MonoBehaviour
         }
         else
         {
+            // HidePopup's fade branch deactivated the window of a pop-up kept for reuse.
+            if (window != null)
+            {
+                window.gameObject.SetActive(true);
+            }
             if (bg != null)
             {
                 bg.CrossFadeAlpha(1f, animateTime, false);

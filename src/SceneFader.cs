@@ -268,10 +268,20 @@ public class SceneFader : MonoBehaviour {
     private void DownloadFailed(string scene) {
         canvas.SetActive(false);
         
+        string message;
         if (!RemoteFilesData.instance.IsLocalSong(CoreData.instance.GetCurrentSong().path)) {
-            Util.ShowMessage(LocalizationManager.instance.GetLocalizedValue("DOWNLOAD_FAILED"), (int)FUNC_MESSAGE.GO_HOME);
+            message = LocalizationManager.instance.GetLocalizedValue("DOWNLOAD_FAILED");
         } else {
-            Util.ShowMessage(LocalizationManager.instance.GetLocalizedValue("CANT_LOAD_SONG") + ": " + CoreData.instance.GetCurrentSong().path, (int)FUNC_MESSAGE.GO_HOME);
+            message = LocalizationManager.instance.GetLocalizedValue("CANT_LOAD_SONG") + ": " + CoreData.instance.GetCurrentSong().path;
+        }
+
+        // A scene load held back for the music can't be called off, and later loads would wait
+        // behind it: it is let through, and the message shows there once it has faded in.
+        if (async != null && !async.isDone) {
+            SetError(message);
+            async.allowSceneActivation = true;
+        } else {
+            Util.ShowMessage(message, (int)FUNC_MESSAGE.GO_HOME);
         }
 
         isAnimated = false;

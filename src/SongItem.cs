@@ -295,8 +295,12 @@ public class SongItem : MonoBehaviour
 
 
         // Refreshes the disk state and best score for the new song, since OnEnable does not run
-        // again on a row that is already active.
+        // again on a row that is already active, and the rank, which Awake set before the type.
         OnEnable();
+        if (rankPanel != null && CoreUser.instance != null)
+        {
+            FriendLoaded();
+        }
     }
 
     public void ShowBoard() 

@@ -121,7 +121,7 @@ public class Util: MonoBehaviour
 		float h2 = -1 + sourceTex.height / 2;
 		float w2 = -1 + sourceTex.width / 2;
 		Color[] pix = sourceTex.GetPixels(0, 0, sourceTex.width, sourceTex.height);
-		 Texture2D dummyTex = new Texture2D(h, w);
+		 Texture2D dummyTex = new Texture2D(w, h);
 
 		// Pixel i maps to row x = i / w and column y = i % w, matching the row-major order of
 		// GetPixels.
@@ -130,7 +130,7 @@ public class Util: MonoBehaviour
 			int y = Mathf.FloorToInt((float)i - ((float)x * (float)w));
 			// A pixel is kept when it lies inside or on the circle centred at (w2, h2); pixels
 			// outside are made transparent.
-			float dist = (float)Mathf.Pow(r, 2) - (float)(Mathf.Pow((y - h2), 2) + Mathf.Pow((x - w2), 2));
+			float dist = (float)Mathf.Pow(r, 2) - (float)(Mathf.Pow((y - w2), 2) + Mathf.Pow((x - h2), 2));
 			if(dist >= 0)
 				dummyTex.SetPixel(y, x, pix[i]);
 			else

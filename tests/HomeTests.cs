@@ -167,12 +167,17 @@ public class HomeTests
 
         game.Restart();
         File.Delete(song);
+        game.Do("click Home Play\nwait 6");
+        Assert.StartsWith("Can't load the song:", Game.Text("UICanvas/MessagePopup(Clone)/Window/Message"));
+        game.Do("click UICanvas/MessagePopup(Clone) Close\nwait 2");
         game.Do("click Home/SongList/ScrollView/Viewport/Content/Local(Clone) ItemClick\nwait 1");
         Assert.StartsWith("The song file is missing:", Game.Text("MessagePopup(Clone)/Window/Message"));
         game.Do("click MessagePopup(Clone) Close\nclick Home/SongList/ScrollView/Viewport/Content/Local(Clone) ShowDetails_Click\nwait 1");
         game.Do("click SongDetails(Clone) Remove\nwait 1");
         Assert.False(RemoteFilesData.instance.IsLocalSong(song));
         Assert.False(Game.Active("Home/SongList/ScrollView/Viewport/Content/Local(Clone)"));
+        game.Click(Game.Row("song1.mp3"), "ItemClick");
+        Assert.Contains("scene: Theme0", game.Do("wait 2"));
     }
 
     [Fact]
