@@ -32,16 +32,15 @@ public partial class BoardItem : MonoBehaviour {
 		// Only a max-rank row gets the top-three medal sprites (total board or song board); any
 		// other row shows its rank as plain text.
 		if (isMax) {
-			long num = entry.ranks[boardID];
-			switch (num) {
+			switch (entry.ranks[boardID]) {
 			case 1L:
-				this.rankBg.sprite = ((!(boardID == "Total")) ? BoardManager.instance.song_rank1 : BoardManager.instance.total_rank1);
+				this.rankBg.sprite = (boardID != "Total") ? BoardManager.instance.song_rank1 : BoardManager.instance.total_rank1;
 				break;
 			case 2L:
-				this.rankBg.sprite = ((!(boardID == "Total")) ? BoardManager.instance.song_rank2 : BoardManager.instance.total_rank2);
+				this.rankBg.sprite = (boardID != "Total") ? BoardManager.instance.song_rank2 : BoardManager.instance.total_rank2;
 				break;
 			case 3L:
-				this.rankBg.sprite = ((!(boardID == "Total")) ? BoardManager.instance.song_rank3 : BoardManager.instance.total_rank3);
+				this.rankBg.sprite = (boardID != "Total") ? BoardManager.instance.song_rank3 : BoardManager.instance.total_rank3;
 				break;
 			default:
 				this.rankBg.sprite = BoardManager.instance.rankBgDefault;
@@ -79,7 +78,7 @@ public partial class BoardItem : MonoBehaviour {
 	public void SetupMe(long rank, int score, string url) {
 		this.scoreText.text = LocalizationManager.instance.GetLocalizedValue("SCORE_X").Replace("{0}", (score <= 0) ? "--" : score.ToString());
 		this.rankText.text = ((score <= 0) ? "--" : rank.ToString());
-		if (score > 0 && rank == (long)BoardManager.maximumRankLoaded) {
+		if (score > 0 && rank == BoardManager.maximumRankLoaded) {
 			this.rankText.text = BoardManager.maximumRankLoaded.ToString() + "+";
 		}
 		if (url != null && base.gameObject.activeSelf) {

@@ -143,31 +143,31 @@ public class BoardManager : PopupUI {
 		// When signed out, 180 is reserved at the top, presumably for the login prompt. When
 		// signed in but missing from the list, 50 is reserved and the pinned row is shown.
 		if (base.gameObject.activeSelf) {
-			bool flag = true;
-			long num = this.myRank;
+			bool showMe = true;
+			long rank = this.myRank;
 			if (CoreUser.instance.user != null) {
 				for (int i = 0; i < entries.Count; i++) {
 					if (entries[i].auId == CoreUser.instance.user.auId) {
-						num = entries[i].ranks[this.boardID];
-						flag = false;
+						rank = entries[i].ranks[this.boardID];
+						showMe = false;
 					}
 				}
 			} else {
 				this.positionY += 180f;
-				flag = false;
+				showMe = false;
 			}
-			if (flag) {
+			if (showMe) {
 				this.positionY += 50f;
 			}
 			for (int j = 0; j < entries.Count; j++) {
 				// Global rows get medals only when the user's rank is under the cap; friend rows
 				// always get them.
-				this.InsertEntry(entries[j], num < (long)BoardManager.maximumRankLoaded || !isGlobal);
+				this.InsertEntry(entries[j], rank < BoardManager.maximumRankLoaded || !isGlobal);
 			}
 			this.container.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, this.positionY + 150f);
-			if (flag) {
+			if (showMe) {
 				this.boardItemMe.gameObject.SetActive(true);
-				this.boardItemMe.SetupMe(num, this.myScore, CoreUser.instance.user.photoUrl);
+				this.boardItemMe.SetupMe(rank, this.myScore, CoreUser.instance.user.photoUrl);
 				this.positionY += 150f;
 			} else {
 				this.boardItemMe.gameObject.SetActive(false);
@@ -185,9 +185,9 @@ public class BoardManager : PopupUI {
 
 	private void InsertEntry(UserEntry entry, bool isMax) {
 		if (this.currentEntry >= this.boardItems.Count) {
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.boardItem.gameObject);
-			this.boardItems.Add(gameObject.GetComponent<BoardItem>());
-			gameObject.transform.transform.SetParent(this.boardItem.transform.parent, false);
+			GameObject row = UnityEngine.Object.Instantiate<GameObject>(this.boardItem.gameObject);
+			this.boardItems.Add(row.GetComponent<BoardItem>());
+			row.transform.SetParent(this.boardItem.transform.parent, false);
 		}
 		this.boardItems[this.currentEntry].gameObject.SetActive(true);
 		this.boardItems[this.currentEntry].Setup(entry, this.boardID, isMax);
@@ -266,32 +266,30 @@ public class BoardManager : PopupUI {
 					// ascending, so the count gives myRank. Only the top limit*2 (20) are kept,
 					// with rank = count + 1 - position. For example, 30 results keep positions
 					// 11–30 as ranks 20 down to 1.
-					FirebaseSDK.instance.db.Child("LeaderBoards").Child(this.boardID).OrderByValue().StartAt((double)this.myScore).LimitToFirst(BoardManager.maximumRankLoaded).GetValueAsync().ContinueWithOnMainThread(delegate(Task<DataSnapshot> task) {
+					FirebaseSDK.instance.db.Child("LeaderBoards").Child(this.boardID).OrderByValue().StartAt(this.myScore).LimitToFirst(BoardManager.maximumRankLoaded).GetValueAsync().ContinueWithOnMainThread(delegate(Task<DataSnapshot> task) {
 						if (task == null || task.IsFaulted || task.IsCanceled) {
 							this.HandleError((task != null) ? task.Exception?.ToString() : "Task is null");
 						} else if (task.IsCompleted && task.Result != null && task.Result.ChildrenCount > 0L) {
 							this.myRank = task.Result.ChildrenCount;
-							long num = 0L;
-							long num2 = task.Result.ChildrenCount - (long)(this.limit * 2);
+							long position = 0L;
+							long firstKept = task.Result.ChildrenCount - this.limit * 2;
 							foreach (DataSnapshot dataSnapshot in task.Result.Children) {
-								num += 1L;
-								if (num > num2) {
-									UserEntry item = new UserEntry(dataSnapshot, this.boardID, task.Result.ChildrenCount + 1L - num);
-									this.globalList.Add(item);
+								position += 1L;
+								if (position > firstKept) {
+									this.globalList.Add(new UserEntry(dataSnapshot, this.boardID, task.Result.ChildrenCount + 1L - position));
 								}
 							}
 							// If fewer than 20 rows came back, the list is filled from scores
 							// below myScore (endAt myScore-1), counting the ranks downward.
-							if ((long)this.globalList.Count < (long)(this.limit * 2)) {
-								long rank = (long)this.globalList.Count;
-								FirebaseSDK.instance.db.Child("LeaderBoards").Child(this.boardID).OrderByValue().EndAt((double)(this.myScore - 1)).LimitToLast(this.limit * 2 - this.globalList.Count).GetValueAsync().ContinueWithOnMainThread(delegate(Task<DataSnapshot> task2) {
+							if (this.globalList.Count < this.limit * 2) {
+								long rank = this.globalList.Count;
+								FirebaseSDK.instance.db.Child("LeaderBoards").Child(this.boardID).OrderByValue().EndAt(this.myScore - 1).LimitToLast(this.limit * 2 - this.globalList.Count).GetValueAsync().ContinueWithOnMainThread(delegate(Task<DataSnapshot> task2) {
 									if (task2 == null || task2.IsFaulted || task2.IsCanceled) {
 										this.HandleError((task2 != null) ? task2.Exception?.ToString() : "Task is null");
 									} else if (task2.IsCompleted && task2.Result != null && task2.Result.ChildrenCount > 0L) {
 										rank += task2.Result.ChildrenCount;
 										foreach (DataSnapshot dataSnapshot2 in task2.Result.Children) {
-											UserEntry item2 = new UserEntry(dataSnapshot2, this.boardID, rank);
-											this.globalList.Add(item2);
+											this.globalList.Add(new UserEntry(dataSnapshot2, this.boardID, rank));
 											rank -= 1L;
 										}
 									} else {
@@ -316,8 +314,7 @@ public class BoardManager : PopupUI {
 						} else if (task.IsCompleted && task.Result != null && task.Result.ChildrenCount > 0L) {
 							long rank = task.Result.ChildrenCount;
 							foreach (DataSnapshot dataSnapshot in task.Result.Children) {
-								UserEntry item = new UserEntry(dataSnapshot, this.boardID, rank);
-								this.globalList.Add(item);
+								this.globalList.Add(new UserEntry(dataSnapshot, this.boardID, rank));
 								rank -= 1L;
 							}
 						} else {
@@ -363,9 +360,9 @@ public class BoardManager : PopupUI {
 				if (task == null || task.IsFaulted || task.IsCanceled) {
 					this.HandleError((task != null) ? task.Exception?.ToString() : "Task is null");
 				} else if (task.IsCompleted && task.Result != null) {
-					int num = entry.scores[this.boardID];
+					int score = entry.scores[this.boardID];
 					entry.Bind(task.Result);
-					entry.scores[this.boardID] = num;
+					entry.scores[this.boardID] = score;
 				}
 				itemDone++;
 				if (itemDone == this.globalList.Count) {
