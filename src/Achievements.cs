@@ -21,51 +21,50 @@ public class Achievements : MonoBehaviour {
 		Achievements.instance = this;
 		Util.UpdateBannerContent(base.transform);
 		for (int i = 0; i < CoreData.instance.achievementList.Count; i++) {
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.item);
-			this.items.Add(gameObject);
+			this.items.Add(UnityEngine.Object.Instantiate<GameObject>(this.item));
 		}
 		// The social buttons share the template's parent; the first row takes the login button's
 		// spot, and all three buttons are hidden.
-		GameObject gameObject2 = this.item.transform.parent.Find("FBLogin").gameObject;
-		GameObject gameObject3 = this.item.transform.parent.Find("FBShare").gameObject;
-		GameObject gameObject4 = this.item.transform.parent.Find("TwitterShare").gameObject;
-		this.item.transform.localPosition = gameObject2.transform.localPosition;
+		GameObject fbLogin = this.item.transform.parent.Find("FBLogin").gameObject;
+		GameObject fbShare = this.item.transform.parent.Find("FBShare").gameObject;
+		GameObject twitterShare = this.item.transform.parent.Find("TwitterShare").gameObject;
+		this.item.transform.localPosition = fbLogin.transform.localPosition;
 		this.startY = this.item.transform.localPosition.y;
-		gameObject2.SetActive(false);
-		gameObject3.SetActive(false);
-		gameObject4.SetActive(false);
+		fbLogin.SetActive(false);
+		fbShare.SetActive(false);
+		twitterShare.SetActive(false);
 	}
 
 	private void OnEnable() {
 		Configuration.loadAd(0);
-		float num = 0f;
+		float positionY = 0f;
 		// Sorts in place by status, then type, so the shared list order changes for every reader,
 		// and row i always shows entry i after sorting.
 		CoreData.instance.achievementList.Sort(delegate(AchievementObj x, AchievementObj y) {
-			int num2 = x.status.CompareTo(y.status);
-			if (num2 == 0) {
-				num2 = x.type.CompareTo(y.type);
+			int order = x.status.CompareTo(y.status);
+			if (order == 0) {
+				order = x.type.CompareTo(y.type);
 			}
-			return num2;
+			return order;
 		});
 		for (int i = 0; i < CoreData.instance.achievementList.Count; i++) {
 			this.items[i].GetComponent<AchievementItem>().SetValues(CoreData.instance.achievementList[i]);
 			this.items[i].SetActive(true);
 			this.items[i].transform.SetParent(this.item.transform.parent, false);
-			this.DelayUpdate(this.items[i], num);
-			num += SongList.itemHeight;
+			this.DelayUpdate(this.items[i], positionY);
+			positionY += SongList.itemHeight;
 		}
 		// Height is the sum of the row heights plus 500 of spare space, so a list of 8 rows at
 		// height h gets 8h + 500.
-		this.container.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, num + 500f);
+		this.container.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, positionY + 500f);
 	}
 
 	private void DelayUpdate(GameObject item, float y) {
 		if (item != null) {
-			RectTransform component = item.GetComponent<RectTransform>();
+			RectTransform rect = item.GetComponent<RectTransform>();
 			// Rows stack downward from the template's starting y, each one SongList.itemHeight
 			// below the previous.
-			component.anchoredPosition = Vector2.up * (this.startY - y);
+			rect.anchoredPosition = Vector2.up * (this.startY - y);
 		}
 	}
 

@@ -20,7 +20,7 @@ public class Credit : PopupUI {
 	/// </summary>
 	private void Update() {
 		if (Input.GetMouseButtonDown(0)) {
-			if (Input.mousePosition.y > (float)Screen.height * 0.05f) {
+			if (Input.mousePosition.y > Screen.height * 0.05f) {
 				this.Close();
 			} else {
 				this.VersionClick();
@@ -36,8 +36,7 @@ public class Credit : PopupUI {
 				AnalyticHelper.FireString("IsAdmin");
 				PlayerPrefs.SetInt("IsAdmin", 1);
 				this.Close();
-				GameObject gameObject = Util.ShowPopUp("DevInfo");
-				DevInfo.instance = gameObject.GetComponent<DevInfo>();
+				DevInfo.instance = Util.ShowPopUp("DevInfo").GetComponent<DevInfo>();
 			}
 		} else {
 			Credit.versionClick++;
