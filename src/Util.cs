@@ -106,9 +106,7 @@ public class Util: MonoBehaviour
 
 	public static string GetAppUrl()
 	{
-		string url = string.Empty;
-		url = "http://play.google.com/store/apps/details?id={0}".Replace("{0}", Application.identifier);
-		return url;
+		return "http://play.google.com/store/apps/details?id={0}".Replace("{0}", Application.identifier);
 	}
 		
 	public static Texture2D RoundTexture(Texture2D sourceTex) 
@@ -126,11 +124,11 @@ public class Util: MonoBehaviour
 		// Pixel i maps to row x = i / w and column y = i % w, matching the row-major order of
 		// GetPixels.
 		for(int i = 0; i < h * w; i++) {
-			int x = Mathf.FloorToInt((float)i / (float)w);
-			int y = Mathf.FloorToInt((float)i - ((float)x * (float)w));
+			int x = Mathf.FloorToInt((float)i / w);
+			int y = Mathf.FloorToInt(i - x * w);
 			// A pixel is kept when it lies inside or on the circle centred at (w2, h2); pixels
 			// outside are made transparent.
-			float dist = (float)Mathf.Pow(r, 2) - (float)(Mathf.Pow((y - w2), 2) + Mathf.Pow((x - h2), 2));
+			float dist = Mathf.Pow(r, 2) - (Mathf.Pow((y - w2), 2) + Mathf.Pow((x - h2), 2));
 			if(dist >= 0)
 				dummyTex.SetPixel(y, x, pix[i]);
 			else
@@ -162,8 +160,7 @@ public class Util: MonoBehaviour
 		}
 		if (parent != null)
 		{
-			GameObject go = Instantiate(Resources.Load<GameObject>("Prefabs/" + name), parent);
-			return go;
+			return Instantiate(Resources.Load<GameObject>("Prefabs/" + name), parent);
 		}
 		return null;
 	}
@@ -228,7 +225,7 @@ public class Util: MonoBehaviour
 		{
 			try
 			{
-				var files = new DirectoryInfo(path).GetDirectories();
+				new DirectoryInfo(path).GetDirectories();
 				canRead = true;
 			}
 			catch
