@@ -92,9 +92,6 @@ public class LocalizationManager : MonoBehaviour {
                     langID = Application.systemLanguage.ToString();
                 }
             }
-            string defaultKey = this.defaultKey;
-
-            
             localizedText = new Dictionary<string, string>();
             supportedList = new List<string>();
 
@@ -108,7 +105,7 @@ public class LocalizationManager : MonoBehaviour {
                 var name = result[j, 0].Trim();
                 if (name != string.Empty)
                 {
-                    if (name == defaultKey)
+                    if (name == this.defaultKey)
                     {
                         indexName = j;
                     }
