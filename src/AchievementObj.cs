@@ -60,8 +60,7 @@ public class AchievementObj
                     if (AchievementPopUp.instance == null
                         && (!obj.type.ToString().Contains("UNLOCK_SONG") && !obj.type.ToString().Contains("UNLOCK_BALL")))
                     {
-                        var _go = Util.ShowPopUp("AchievementPopUp");
-                        AchievementPopUp.instance = _go.GetComponent<AchievementPopUp>();
+                        AchievementPopUp.instance = Util.ShowPopUp("AchievementPopUp").GetComponent<AchievementPopUp>();
                         AchievementPopUp.instance.SetObj(obj);
                     }
                 }

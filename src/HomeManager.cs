@@ -64,9 +64,6 @@ public class HomeManager : MonoBehaviour {
     }
     
     private void Start() {
-        // Instantiate Util
-        Util util = new Util();
-
         ShowHome();
         groundMusic.PlayMusic();
 
@@ -222,7 +219,7 @@ public class HomeManager : MonoBehaviour {
     public void ShowDailyGift() {
         SoundManager.instance.PlayGameButton();
 
-        GameObject gift = Util.ShowPopUp("DailyGift");
+        Util.ShowPopUp("DailyGift");
 
         AnalyticHelper.ButtonClick(FIRE_EVENT.Button_DailyReward);
     }

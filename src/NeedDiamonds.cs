@@ -7,7 +7,7 @@ public class NeedDiamonds : PopupUI {
     VIDEOREWARD rewardType;
     Transform extra;
 
-    int x;
+    int needMore;
 
     void Awake() {
         instance = this;
@@ -15,11 +15,11 @@ public class NeedDiamonds : PopupUI {
     }
 
     /// <summary>
-    /// x is the shortfall shown in the title through the {0} placeholder.
+    /// needMore is the shortfall shown in the title through the {0} placeholder.
     /// </summary>
-    public void SetNeedMore(int x, VIDEOREWARD rewardType, Transform extra) {
-        this.x = x;
-        title.text = LocalizationManager.instance.GetLocalizedValue("NEED_MORE_DIAMONDS").Replace("{0}", x.ToString());
+    public void SetNeedMore(int needMore, VIDEOREWARD rewardType, Transform extra) {
+        this.needMore = needMore;
+        title.text = LocalizationManager.instance.GetLocalizedValue("NEED_MORE_DIAMONDS").Replace("{0}", needMore.ToString());
         this.rewardType = rewardType;
         this.extra = extra;
     }

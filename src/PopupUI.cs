@@ -44,16 +44,16 @@ public class PopupUI : MonoBehaviour
                     bg.canvasRenderer.SetAlpha(0f);
                     bg.CrossFadeAlpha(1f, animateTime, false);
                 }
-                Vector3 scale = window.transform.localPosition;
-                scale.y = moveY;
-                window.transform.localPosition = scale;
+                Vector3 position = window.transform.localPosition;
+                position.y = moveY;
+                window.transform.localPosition = position;
                 iTween.MoveTo(window.gameObject, iTween.Hash("y", 0, "time", animateTime, "delay", 0.0f, "easetype", "easeOutExpo", "islocal", true));
             }
             else
             {
-                Vector3 scale = gameObject.transform.localPosition;
-                scale.y = moveY;
-                gameObject.transform.localPosition = scale;
+                Vector3 position = gameObject.transform.localPosition;
+                position.y = moveY;
+                gameObject.transform.localPosition = position;
                 iTween.MoveTo(gameObject, iTween.Hash("y", 0, "time", animateTime, "delay", 0.0f, "easetype", "easeOutExpo", "islocal", true));
             }
         }

@@ -83,9 +83,9 @@ public class Shop : PopupUI
         package5.transform.localPosition = Vector3.up * y;
     }
 
-    public void SetNeedMore(int x)
+    public void SetNeedMore(int needMore)
     {
-        title.text = LocalizationManager.instance.GetLocalizedValue("NEED_MORE_DIAMONDS").Replace("{0}", "" + x);
+        title.text = LocalizationManager.instance.GetLocalizedValue("NEED_MORE_DIAMONDS").Replace("{0}", "" + needMore);
         isNeedMore = true;
     }
 
