@@ -135,10 +135,10 @@ public class SongList : MonoBehaviour
             albumItem.bestScoreText.text = albumIAPSongCount.ToString() + " Bài hát";
             // Product index 6 is the album package; without a loaded product the price text keeps
             // its previous value.
-            UnityEngine.Purchasing.Product p = InAppPurchaser.instance.GetProduct(6);
-            if(p!= null)
+            UnityEngine.Purchasing.Product product = InAppPurchaser.instance.GetProduct(6);
+            if(product!= null)
             {
-                albumItem.priceText.text = p.metadata.localizedPrice.ToString() + "\n VND";
+                albumItem.priceText.text = product.metadata.localizedPrice.ToString() + "\n VND";
             }
             // The album row takes the first slot, so the upload button and songs start one row
             // lower, e.g. 101 instead of 0.
@@ -150,7 +150,7 @@ public class SongList : MonoBehaviour
         }
 
         #region localsong
-        Dictionary<string, Item> localSongStatus = RemoteFilesData.instance.localSongList;
+        Dictionary<string, Item> localSongs = RemoteFilesData.instance.localSongList;
         
         // Imported-song rows are always recreated, unlike remote rows which are reused when their
         // type is unchanged.
@@ -161,11 +161,10 @@ public class SongList : MonoBehaviour
         localItems.Clear();
         // Places the upload button and advances positionY by one row before the imported songs.
         ShowUploadButton();
-        foreach (Item item in localSongStatus.Values)
+        foreach (Item item in localSongs.Values)
         {
             SONGTYPE songtype = CoreData.GetSongType(item.path, item.type);
-            GameObject si = null;
-            si = Instantiate(localItem);
+            GameObject si = Instantiate(localItem);
 
             si.GetComponent<SongItem>().SetSong(songtype, item);
             si.transform.SetParent(openedItem.transform.parent, false);
@@ -174,16 +173,16 @@ public class SongList : MonoBehaviour
             positionY += itemHeight;
         }
         #endregion
-        Dictionary<string, Item> keyValues = RemoteFilesData.instance.songList;
+        Dictionary<string, Item> songs = RemoteFilesData.instance.songList;
         //check push
         bool checkPush = false;
-        string lastPushTIme = PlayerPrefs.GetString("first_open_time");
+        string lastPushTime = PlayerPrefs.GetString("first_open_time");
         string appName = Application.productName;
         string title = LocalizationManager.instance.GetLocalizedValue("PUSH_5");
-        bool t = false;
+        bool rescheduleReminder = false;
         // First run: stores the start time and schedules reminder 5 after PushNewSongDate days,
         // e.g. 2.5 days gives 216000 seconds.
-        if (string.IsNullOrEmpty(lastPushTIme))
+        if (string.IsNullOrEmpty(lastPushTime))
         {
             PlayerPrefs.SetString("first_open_time", DateTime.Now.ToString());
             UTNotifications.Manager.Instance.ScheduleNotification((int)(3600.0f * 24.0f * RemoteCfg.GetFloat(RemoteCfg.Key.PushNewSongDate)), appName, title, 5);
@@ -192,14 +191,14 @@ public class SongList : MonoBehaviour
         {
             // Once PushNewSongDate days have passed since the stored time, the next hidden song
             // may be revealed.
-            if (DateTime.Parse(lastPushTIme) < DateTime.Now.AddHours(-24.0f * RemoteCfg.GetFloat(RemoteCfg.Key.PushNewSongDate)))
+            if (DateTime.Parse(lastPushTime) < DateTime.Now.AddHours(-24.0f * RemoteCfg.GetFloat(RemoteCfg.Key.PushNewSongDate)))
             {
                 checkPush = true;
-                t = true;
+                rescheduleReminder = true;
             }
         }
         
-        foreach(Item item in keyValues.Values)
+        foreach(Item item in songs.Values)
         {
             SONGTYPE out_type = CoreData.GetSongType(item.path, item.type);
 
@@ -224,12 +223,12 @@ public class SongList : MonoBehaviour
                 {
                     // When the interval passed but this hidden song was not the one revealed, the
                     // reminder is rescheduled and the timer reset, once per build.
-                    if (t)
+                    if (rescheduleReminder)
                     {
                         UTNotifications.Manager.Instance.CancelNotification(5);
                         UTNotifications.Manager.Instance.ScheduleNotification((int)(3600.0f * 24.0f * RemoteCfg.GetFloat(RemoteCfg.Key.PushNewSongDate)), appName, title, 5);
                         PlayerPrefs.SetString("first_open_time", DateTime.Now.ToString());
-                        t = false;
+                        rescheduleReminder = false;
                     }
                     // Hidden songs get no row and take no vertical space.
                     continue;
@@ -341,10 +340,10 @@ public class SongList : MonoBehaviour
 
     public void ScrollChange()
     {
-        Vector2 anco = container.anchoredPosition;
+        Vector2 position = container.anchoredPosition;
         // The up button shows after scrolling past 350 and slides in from y 100 only when it was
         // hidden, so the tween does not replay while scrolling.
-        if(anco.y > 350)
+        if(position.y > 350)
         {
             if(upButton.activeSelf == false)
             {
@@ -359,10 +358,9 @@ public class SongList : MonoBehaviour
         {
             upButton.SetActive(false);
         }
-        Vector2 anco2 = container.anchoredPosition;
         // Past 250 the video button is moved to the front and shifted against the scroll offset;
         // below that it sits at -300.
-        if(anco2.y >250)
+        if(position.y >250)
         {
             HomeManager.instance.videoDiamondButton.transform.SetAsLastSibling();
             HomeManager.instance.videoDiamondButton.transform.localPosition = Util.SetPositionY(HomeManager.instance.videoDiamondButton.transform.localPosition, -50 - container.anchoredPosition.y);
@@ -379,20 +377,20 @@ public class SongList : MonoBehaviour
     /// Stops ScrollRect inertia first so it does not fight the 0.3 second lerp, then snaps exactly
     /// to the target.
     /// </summary>
-    IEnumerator ScrollToAnchoredPosition(float delay, Vector2 des)
+    IEnumerator ScrollToAnchoredPosition(float delay, Vector2 destination)
     {
         transform.Find("ScrollView").GetComponent<ScrollRect>().StopMovement();
         yield return new WaitForSeconds(delay);
-        float tx = 0;
-        float ty = 0.3f;
-        Vector2 ii = container.anchoredPosition;
-        while(tx < ty)
+        float time = 0;
+        float duration = 0.3f;
+        Vector2 start = container.anchoredPosition;
+        while(time < duration)
         {
-            tx += Time.deltaTime;
-            container.anchoredPosition = Vector2.Lerp(ii, des, tx / ty);
+            time += Time.deltaTime;
+            container.anchoredPosition = Vector2.Lerp(start, destination, time / duration);
             yield return null;
         }
-        container.anchoredPosition = des;
+        container.anchoredPosition = destination;
     }
     public void ScrollToSong(string id)
     {
