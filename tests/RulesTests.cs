@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the jobs rest on: CSV and localization, achievements.</summary>
+/// <summary>The rules the game rests on: CSV and localization, achievements.</summary>
 public class RulesTests
 {
     [Fact]
