@@ -79,13 +79,13 @@ public class AchievementObj
     }
 
     /// <summary>
-    /// Recomputes status only when nothing is saved yet (0) or when forced. A RECEIVED status is
+    /// Recomputes status only when nothing is saved yet (NONE) or when forced. A RECEIVED status is
     /// never recomputed. current is set to the progress and is capped at value once reached.
     /// </summary>
     public void UpdateStatus(bool forceChange = false)
     {
         AchievementStatus lastStatus = (AchievementStatus)PlayerPrefs.GetInt(PRE_STATUS + type.ToString(), 0);
-        if (lastStatus == 0 || forceChange)
+        if (lastStatus == AchievementStatus.NONE || forceChange)
         {
             if (lastStatus != AchievementStatus.RECEIVED)
             {

@@ -17,7 +17,7 @@ public class MessagePopup : PopupUI {
         }
 	}
 	
-	public void Set(string msg, int setFunc = 0) {
+	public void Set(string msg, int setFunc = (int)FUNC_MESSAGE.NONE) {
         message.text = msg;
         gameObject.SetActive(true);
         func = setFunc;

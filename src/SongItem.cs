@@ -128,7 +128,7 @@ public class SongItem : MonoBehaviour
                 // gameplay.
                 if (RemoteFilesData.instance.IsLocalSong(songID) == true && File.Exists(RemoteFilesData.instance.localSongList[songID].path) == false)
                 {
-                    Util.ShowMessage(LocalizationManager.instance.GetLocalizedValue("MISSING_SONG_FILE") + "\n<color='#00E031'>" + RemoteFilesData.instance.localSongList[songID].path + "</color>", 0);
+                    Util.ShowMessage(LocalizationManager.instance.GetLocalizedValue("MISSING_SONG_FILE") + "\n<color='#00E031'>" + RemoteFilesData.instance.localSongList[songID].path + "</color>", (int)FUNC_MESSAGE.NONE);
                 }
                 else
                 {

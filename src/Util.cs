@@ -38,7 +38,7 @@ public class Util: MonoBehaviour
 		}
 	}
 
-	public static void ShowMessage(string msg, int setFunc = 0)
+	public static void ShowMessage(string msg, int setFunc = (int)FUNC_MESSAGE.NONE)
 	{
 		// ShowPopUp returns null when no parent canvas is found, so the message is then silently
 		// dropped.
