@@ -97,8 +97,7 @@ public class SceneFader : MonoBehaviour {
         float t = 1;
         while (t > 0) {
             t -= tSpeed;
-            float i = curve.Evaluate(t);
-            tColor.a = i;
+            tColor.a = curve.Evaluate(t);
             img.color = tColor;
 
             // This is required to say to Unity3D this is a coroutine
